@@ -47,15 +47,11 @@ internal sealed class VcpCommandRunner
         Console.WriteLine("DDC/CI capable monitors:");
         Console.WriteLine();
 
-        // Shared across monitors and passed by ref, so a value set by GetConnection for one
-        // monitor can carry into the next line printed.
-        int? raw = null;
-
         // Names without a parsable number sort as null, which OrderBy puts first.
         foreach (var monitor in monitors.OrderBy(m => ExtractDisplayNumber(m.DisplayDeviceName)))
         {
             var display = ExtractDisplayNumber(monitor.DisplayDeviceName);
-            var connection = mapper.GetConnection(monitor, ref raw);
+            var connection = mapper.GetConnection(monitor, out int? raw);
 
             string firmware = mapper.GetFirmware(monitor);
 

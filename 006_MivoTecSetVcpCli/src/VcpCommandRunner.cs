@@ -56,7 +56,7 @@ internal sealed class VcpCommandRunner
         {
             var displayNo = ExtractDisplayNumber(m.DisplayDeviceName);
             int? connType = null;
-            var connection = mapper.GetConnection(m, ref connType);
+            var connection = mapper.GetConnection(m, out connType);
             var firmware = mapper.GetFirmware(m);
             var hasBrightness = mapper.TryReadVcp(m.PhysicalHandle, 0x10, out var brightCur, out var brightMax);
             var hasContrast = mapper.TryReadVcp(m.PhysicalHandle, 0x12, out var contCur, out var contMax);

@@ -8,6 +8,7 @@
  * the Fatal exit code.
  */
 using System.Globalization;
+using System.IO;
 using System.Windows;
 using MivoTec.Core.Configuration;
 using MivoTec.Core.Engine;
@@ -175,8 +176,8 @@ internal static class Program
             progress?.Report(new EngineProgress(9, "Startup.Failed"));
             return (int)EngineExitCode.LicenseFailed;
         }
-        // A grace period still lets the pipeline run; it only adds a warning.
-        if (license.State == LicenseState.GracePeriod)
+        // A licence close to expiry still lets the pipeline run; it only adds a warning.
+        if (license.State == LicenseState.ExpiringSoon)
             Log.Warning("License: {Message}", license.Message);
 
         var pipeline = new EnginePipeline();

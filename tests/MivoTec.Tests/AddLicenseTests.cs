@@ -1,16 +1,14 @@
+using MivoTec.Core.Configuration;
+
 namespace MivoTec.Tests;
 
 public sealed class AddLicenseTests : IDisposable
 {
-    private static readonly string IniPath = Path.Combine(
-        Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "QUASALIX Software", "MivoTec", "license.ini");
-    private readonly string? _saved = File.Exists(IniPath) ? File.ReadAllText(IniPath) : null;
+    // The tool and LicenseService resolve the same registry-free default folder.
+    private static readonly string IniPath = MivoTecPaths.LicenseIniFile;
+    private readonly FileSnapshot _files = new(IniPath);
 
-    public void Dispose()
-    {
-        if (_saved is null) File.Delete(IniPath);
-        else File.WriteAllText(IniPath, _saved);
-    }
+    public void Dispose() => _files.Dispose();
 
     private static (int Exit, string Out, string Err) Run(params string[] args) => EntryPoint.Run("AddLicense.Cli", args);
 
@@ -28,7 +26,6 @@ public sealed class AddLicenseTests : IDisposable
     [Fact]
     public void Existing_file_keeps_its_other_lines_and_the_key_is_replaced_once()
     {
-        Directory.CreateDirectory(Path.GetDirectoryName(IniPath)!);
         File.WriteAllLines(IniPath, ["[Other]", "A=1", "", "[ license ]", "ExpireDays=14", "key=OLD", "[Tail]", "Key=Untouched"]);
 
         Assert.Equal(0, Run("/License", " ABC ").Exit);
@@ -40,7 +37,6 @@ public sealed class AddLicenseTests : IDisposable
     [Fact]
     public void Missing_section_is_appended_after_a_blank_line()
     {
-        Directory.CreateDirectory(Path.GetDirectoryName(IniPath)!);
         File.WriteAllLines(IniPath, ["[Other]", "A=1"]);
 
         Assert.Equal(0, Run("--license", "\"XYZ\"").Exit);

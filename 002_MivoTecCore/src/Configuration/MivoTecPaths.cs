@@ -132,9 +132,10 @@ public static class MivoTecPaths
 
         try
         {
-            // Forward slashes become backslashes and outer spaces are trimmed before GetFullPath
-            // makes the path absolute. A relative path resolves against the current directory.
-            return Path.GetFullPath(dir.Replace('/', '\\').Trim());
+            // Forward slashes become the platform's separator (backslashes on Windows) and outer
+            // spaces are trimmed before GetFullPath makes the path absolute. A relative path
+            // resolves against the current directory.
+            return Path.GetFullPath(dir.Replace('/', Path.DirectorySeparatorChar).Trim());
         }
         catch
         {

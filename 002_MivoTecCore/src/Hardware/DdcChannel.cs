@@ -304,7 +304,7 @@ public static class DdcChannel
     private static void MarkCommand(DisplayGate gate)
         => gate.LastCommandTimestamp = Stopwatch.GetTimestamp();
 
-    private static Dxva2.PHYSICAL_MONITOR[] OpenPhysicalMonitors(string gdiDisplayName)
+    internal static Dxva2.PHYSICAL_MONITOR[] OpenPhysicalMonitors(string gdiDisplayName)
     {
         // An unknown GDI name, a zero count or a failed fetch all give an empty array.
         // WithPhysicalMonitor's index check then returns false.
@@ -319,7 +319,7 @@ public static class DdcChannel
             : Array.Empty<Dxva2.PHYSICAL_MONITOR>();
     }
 
-    private static void ReleasePhysicalMonitors(Dxva2.PHYSICAL_MONITOR[] monitors)
+    internal static void ReleasePhysicalMonitors(Dxva2.PHYSICAL_MONITOR[] monitors)
     {
         if (monitors.Length == 0)
             return;

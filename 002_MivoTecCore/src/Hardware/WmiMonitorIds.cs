@@ -29,7 +29,7 @@ internal static class WmiMonitorIds
             var query = new ObjectQuery(
                 "SELECT InstanceName, SerialNumberID, UserFriendlyName, Active FROM WmiMonitorID");
             using var searcher = new ManagementObjectSearcher(
-                scope, query, new EnumerationOptions { Timeout = QueryTimeout, ReturnImmediately = false });
+                scope, query, new System.Management.EnumerationOptions { Timeout = QueryTimeout, ReturnImmediately = false });
             using var results = searcher.Get();
             foreach (ManagementObject result in results)
             {

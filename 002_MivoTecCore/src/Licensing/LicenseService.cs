@@ -32,10 +32,12 @@ public sealed class LicenseService
 
     /// <summary>
     /// The section and keys in the settings file: the activation key, the warning window in days,
-    /// and the local date (yyyy-MM-dd) when the warning was last shown.
+    /// the local date (yyyy-MM-dd) when the warning was last shown, and the activation address
+    /// (ActivateUrl when absent).
     /// </summary>
     private const string Section = "License";
     private const string KeyKey = "Key";
+    private const string ActivationUrlKey = "ActivationUrl";
     private const string ExpireDaysKey = "ExpireDays";
     private const string LastWarningKey = "LastExpiryWarning";
     /// <summary>
@@ -225,7 +227,8 @@ public sealed class LicenseService
         try
         {
             var request = new { LicenseKey = licenseKey, MachineId = MachineIdHelper.GetMachineId() };
-            using HttpResponseMessage response = await _http.PostAsJsonAsync(ActivateUrl, request, ct).ConfigureAwait(false);
+            string url = ReadLicenseIni(ActivationUrlKey) ?? ActivateUrl;
+            using HttpResponseMessage response = await _http.PostAsJsonAsync(url, request, ct).ConfigureAwait(false);
             if (!response.IsSuccessStatusCode)
             {
                 string body = await response.Content.ReadAsStringAsync(ct).ConfigureAwait(false);

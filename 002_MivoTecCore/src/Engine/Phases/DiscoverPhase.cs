@@ -18,11 +18,12 @@ public sealed class DiscoverPhase : IEnginePhase
 
     public async Task<PhaseOutcome> RunAsync(EngineContext context)
     {
-        // Asks for one monitor with a three-second limit, honouring the run's cancellation token.
+        // Asks for one monitor with a three-second limit (two retries 1.5 s apart), honouring the
+        // run's cancellation token.
         context.Monitors = await context.Discovery.DiscoverAsync(
-            targetMonitorCount: 1,
-            expectedMonitorCount: 1,
-            timeout: TimeSpan.FromSeconds(3),
+            expectedCount: 1,
+            maxRetries: 2,
+            retryDelay: TimeSpan.FromSeconds(1.5),
             cancellationToken: context.CancellationToken)
             .ConfigureAwait(false);
 

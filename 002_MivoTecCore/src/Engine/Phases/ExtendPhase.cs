@@ -21,7 +21,7 @@ public sealed class ExtendPhase : IEnginePhase
     public async Task<PhaseOutcome> RunAsync(EngineContext context)
     {
         // A missing Deduplicate key reads as true, so extending is the default.
-        if (!IniValues.GetBool(context.Ini, "Settings", "Deduplicate", defaultValue: true))
+        if (!IniValues.GetBool(context.Ini, "Settings", "Deduplicate", fallback: true))
         {
             return PhaseOutcome.Skipped("Deduplicate=No");
         }
