@@ -52,6 +52,7 @@ internal static class Displays
         Connector=DisplayPortExternal
         Position=1920,0
         Mode=2560x1440@60
+        Modes=2560x1440@60 1920x1080@60
         Scale=100
         ScaleRecommended=150
         ScaleMax=300
