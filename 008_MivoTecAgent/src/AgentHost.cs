@@ -17,7 +17,6 @@ using MivoTec.Core.Localization;
 using MivoTec.Core.Engine;
 using MivoTec.Core.Ipc;
 using MivoTec.Core.Logging;
-using MivoTec.Core.Update;
 using MivoTec.Core.Vcp;
 using ILog = Serilog.ILogger;
 using Log = Serilog.Log;
@@ -170,16 +169,16 @@ internal sealed class AgentHost : ApplicationContext
         {
             case "RunEngine":
                 _settings = AgentSettings.Load();   // pick up GUI settings changes before this run
-                _runner.Request("manual");
-                // Reports IsRunning true as soon as the run is requested, without asking the
+                _runner.Request(request.Reason ?? "manual");
+                // Reports EngineRunning true as soon as the run is requested, without asking the
                 // runner. GetStatus does ask the runner.
-                return new AgentResponse(Success: true, IsRunning: true);
+                return new AgentResponse(Ok: true, EngineRunning: true);
             case "GetStatus":
-                return new AgentResponse(Success: true, IsRunning: _runner.IsRunning);
+                return new AgentResponse(Ok: true, EngineRunning: _runner.IsRunning);
             default:
                 // The string switch is ordinal and case-sensitive, so unknown or differently cased
                 // commands get a failure response rather than an exception.
-                return new AgentResponse(Success: false, ErrorMessage: $"Unknown command '{request.Command}'.");
+                return new AgentResponse(Ok: false, Message: $"Unknown command '{request.Command}'.");
         }
     }
 
@@ -189,9 +188,9 @@ internal sealed class AgentHost : ApplicationContext
         // telemetry is skipped for cancellations.
         _autoBrightness?.ResetBaseline();
         // Completed may be raised on any thread, so the balloon goes through OnUi.
-        if (run.ExitCode == (int)ResultCode.LicenseError)
+        if (run.ExitCode == (int)EngineExitCode.LicenseFailed)
             OnUi(ShowLicenseProblem);
-        if (run.ExitCode != (int)ResultCode.Cancelled)
+        if (run.ExitCode != (int)EngineExitCode.Cancelled)
             _telemetry?.SendAsync("after-run:" + run.Reason);
     }
 
@@ -221,11 +220,11 @@ internal sealed class AgentHost : ApplicationContext
 
     private void CheckLicense()
     {
-        // Whether the expiry warning repeats is decided by ShouldShowExpiryWarning and
-        // MarkExpiryWarningShown, not by anything stored in this class.
+        // An ExpiringSoon licence shows its warning once a day: ShouldShowExpiryWarning and
+        // MarkExpiryWarningShown decide that, not anything stored in this class.
         var service = new LicenseService();
         LicenseStatus status = service.Validate();
-        if (status.State == LicenseState.Valid && service.ShouldShowExpiryWarning(status))
+        if (service.ShouldShowExpiryWarning(status))
         {
             // A missing day count or date falls back to 0 or an empty string. The UTC expiry is
             // converted to local time and shown in the current culture's short date format.
@@ -235,8 +234,8 @@ internal sealed class AgentHost : ApplicationContext
         }
         else if (!status.IsUsable)
         {
-            // This is reached when the state is not Valid or no expiry warning is due, and it acts
-            // only if the status is not usable.
+            // This is reached when no expiry warning is due, and it acts only if the status is not
+            // usable.
             _log.Warning("License not usable ({State}): {Message}", status.State, status.Message);
             OnUi(ShowLicenseProblem);
         }
@@ -376,7 +375,7 @@ internal sealed class AgentPipeServer : IDisposable
                 AgentRequest? request = line is null
                     ? null : System.Text.Json.JsonSerializer.Deserialize<AgentRequest>(line, AgentPipe.JsonOptions);
                 AgentResponse response = request is null
-                    ? new AgentResponse(Success: false, ErrorMessage: "Empty request.")
+                    ? new AgentResponse(Ok: false, Message: "Empty request.")
                     : _handler(request);
                 await writer.WriteLineAsync(System.Text.Json.JsonSerializer.Serialize(response, AgentPipe.JsonOptions)).ConfigureAwait(false);
             }

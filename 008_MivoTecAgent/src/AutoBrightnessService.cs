@@ -202,7 +202,7 @@ internal sealed class AutoBrightnessService : IDisposable
             // Day or night is decided once per tick and applies to every monitor.
             bool night = SolarClock.IsNight(DateTime.UtcNow, _settings.Timezone);
 
-            var monitors = await new MonitorDiscovery().DiscoverAsync(ct: ct).ConfigureAwait(false);
+            var monitors = await new MonitorDiscovery().DiscoverAsync(cancellationToken: ct).ConfigureAwait(false);
 
             // The INI is reread on every tick, so whitelist and profile edits take effect without
             // a restart, while AgentSettings values stay fixed.
@@ -251,9 +251,9 @@ internal sealed class AutoBrightnessService : IDisposable
 
 
 
-                // Current reading.
+                // Current reading (VCP 0x10, brightness).
 
-                if (!DdcChannel.TryRead(mon.Ddc, DdcChannel.VcpBrightness, out var vcp))
+                if (!DdcChannel.TryRead(mon.Ddc, 0x10, out var vcp))
 
                 {
 
@@ -334,7 +334,7 @@ internal sealed class AutoBrightnessService : IDisposable
 
                 // The baseline is recorded only after a successful write, so a failed write leaves
                 // the previous expected value in place.
-                if (DdcChannel.TryWritePercent(mon.Ddc, DdcChannel.VcpBrightness, next))
+                if (DdcChannel.TryWritePercent(mon.Ddc, 0x10, next))
 
                 {
 

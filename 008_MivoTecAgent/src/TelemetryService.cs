@@ -60,7 +60,7 @@ internal sealed class TelemetryService : IDisposable
         try
         {
             var discovery = new MonitorDiscovery();
-            var monitors = await discovery.DiscoverAsync(attempts: 3, ct: ct).ConfigureAwait(false);   // a heartbeat isn't startup
+            var monitors = await discovery.DiscoverAsync(maxRetries: 3, cancellationToken: ct).ConfigureAwait(false);   // a heartbeat isn't startup
             if (monitors.Count == 0)
             {
                 _log.Information("Telemetry ({Trigger}): no DDC-capable monitors; nothing sent.", trigger);
@@ -129,7 +129,7 @@ internal sealed class TelemetryService : IDisposable
             SerialNumber   = monitor.SerialNumber,
             Hostname       = Environment.MachineName,
             Model          = monitor.Name,
-            Connection     = discovery.GetConnection(monitor),
+            Connection     = discovery.GetConnection(monitor, out _),
             Firmware       = LastThreeDigits(discovery.GetFirmware(monitor)),
             Resolution     = mode.Width > 0 ? mode.Resolution : null,
             RefreshRate    = mode.RefreshRate > 0 ? mode.RefreshRate : null,

@@ -16,7 +16,7 @@ public sealed class EngineTests : IDisposable
 
     public void Dispose() => _files.Dispose();
 
-    private static int FreePort()
+    internal static int FreePort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
