@@ -1,8 +1,8 @@
 using IniParser;
 using IniParser.Model;
 using IniParser.Parser;
+using MivoTec.Core.Configuration;
 using Serilog;
-using Standard.Licensing;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -22,7 +22,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Xml.Linq;
-using ZaldalioShared;
 using MivoTec.Display;
 using MivoTec.Services;
 using WindowsDisplayAPI;

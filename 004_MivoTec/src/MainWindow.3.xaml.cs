@@ -1,11 +1,11 @@
 using IniParser;
 using IniParser.Model;
-using MivoTec.Editing;
+using MivoTec.Core.Configuration;
 using MivoTec.Helpers;
-using MivoTec.Interop;
 using Microsoft.Win32;
 using Serilog;
 using System.Diagnostics;
+using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
@@ -15,7 +15,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using WindowsDisplayAPI;
 using WpfScreenHelper;
-using WpfScreenHelper.Enums;
 using WpfApp = System.Windows.Application;
 using Timer = System.Timers.Timer;
 
@@ -529,7 +528,7 @@ public partial class MainWindow : Window
             vAlign = alignBottom ? VerticalAlignMode.Bottom : VerticalAlignMode.Top;
         }
 
-        return new LayoutSettings(preset, vAlign, false);
+        return new LayoutSettings(preset, vAlign);
     }
 
     private void EnsureLayoutDefaults(IniData data)
@@ -669,8 +668,8 @@ public partial class MainWindow : Window
             while (sw.ElapsedMilliseconds < settleMs)
             {
                 var tempScreens = GetScreensSnapshot();
-                bool haveLaptopTemp = tempScreens.Any(s => !s.IsOnExternalMonitor);
-                int extCountTemp = tempScreens.Count(s => s.IsOnExternalMonitor);
+                bool haveLaptopTemp = tempScreens.Any(s => !s.IsExternal);
+                int extCountTemp = tempScreens.Count(s => s.IsExternal);
                 if (haveLaptopTemp && extCountTemp >= 2)
                     break;
 
@@ -681,19 +680,41 @@ public partial class MainWindow : Window
         var screensInner = GetScreensSnapshot();
 
         // derive snapshot
-        var laptopInner  = screensInner.FirstOrDefault(s => !s.IsOnExternalMonitor);
-        // m1 is the leftmost external by Left and m2 the next one. Either is null when fewer
+        var laptopInner  = screensInner.FirstOrDefault(s => !s.IsExternal);
+        // m1 is the leftmost external by X and m2 the next one. Either is null when fewer
         // externals exist.
-        var m1sInner     = screensInner.Where(s => s.IsOnExternalMonitor).OrderBy(s => s.Left).FirstOrDefault();
-        var m2sInner     = screensInner.Where(s => s.IsOnExternalMonitor).OrderBy(s => s.Left).ElementAtOrDefault(1);
+        var m1sInner     = screensInner.Where(s => s.IsExternal).OrderBy(s => s.X).FirstOrDefault();
+        var m2sInner     = screensInner.Where(s => s.IsExternal).OrderBy(s => s.X).ElementAtOrDefault(1);
 
         var lsInner = await ReadLayoutFromIniAsync();
 
         var primarySnapInner = GetPrimarySnap(screensInner);
 
+        // ForceLeft/ForceRight may want the two externals on the other sides. The calculation
+        // below swaps them when that or a requested reverse sets the one-shot flag, and clears it.
+        bool reverseByForce = false;
+        try
+        {
+            onProgress?.Invoke("Startup.Step4b");
+            var ini = new IniParser.FileIniDataParser().ReadFile(IniFile);
+            // Force rules are checked only when two externals exist.
+            if (m1sInner != null && m2sInner != null && ShouldReverseByForceRules(ini, m1sInner, m2sInner))
+            {
+                _log.Information("ForceLeft/ForceRight -> requesting one-shot reverse.");
+                reverseByForce = true;
+            }
+        }
+        catch (Exception ex)
+        {
+            // A failure here leaves reverseByForce false, and the layout is still built.
+            _log.Warning(ex, "ForceLeft/ForceRight evaluation failed (ignored).");
+        }
+        _reverseExternalOneShot = reverseOneShot || reverseByForce;
+
+        onProgress?.Invoke("Startup.Step4c");
         var desiredInner = CalculateLayoutByFormula(lsInner, laptopInner, m1sInner, m2sInner, primarySnapInner);
 
-        bool noDisplaysInner = NoDisplaysToApply();
+        bool noDisplaysInner = NoDisplaysToApply(screensInner);
 
         // ✅ return as 8-tuple (NOT 7, NOT 8+)
         return (noDisplaysInner, lsInner, screensInner, laptopInner, m1sInner, m2sInner, primarySnapInner, desiredInner);
@@ -709,8 +730,8 @@ public partial class MainWindow : Window
             // Q: already matching? (robust tolerance: ignores 1–2px jitter from DPI rounding)
             if (desired.All(d => current.Any(c =>
                     string.Equals(c.DisplayName, d.Item1, StringComparison.OrdinalIgnoreCase)
-                        && NearlyEqual(c.Left, d.Item2, eps: 6)
-                        && NearlyEqual(c.Top, d.Item3, eps: 6))))
+                        && NearlyEqual(c.X, d.Item2, eps: 6)
+                        && NearlyEqual(c.Y, d.Item3, eps: 6))))
             {
                 _log.Information("Layout already matches desired state -> skipping alignment.");
                 UpdateStatusKey("Status.LayoutAppliedSuccessfully");
@@ -789,7 +810,10 @@ public partial class MainWindow : Window
                 {
                     _log.Information("[LAYOUT] Force-correct pass scheduled now (post-check after new state).");
                     // This pass runs only after _isApplyingLayout has been cleared in the finally
-                    // block. Otherwise the guard would make it return false at once.
+                    // block. Otherwise the guard would make it return false at once. The 2 s
+                    // suppression set above would stop it too and leave the reverse request to
+                    // the next unrelated apply, so it is lifted for this pass.
+                    _suppressAutoApplyUntilUtc = DateTime.MinValue;
                     await ApplyLayoutFromIniAsync(); // same idempotent path; now with _reverseOneShotRequested = true
                     _log.Information("[LAYOUT] Force-correct pass triggered (one-shot reverse requested).");
                 }
@@ -803,37 +827,6 @@ public partial class MainWindow : Window
         return layoutChanged;
 
     }
-
-    // Returns true if current topology already matches 'desired' by X/Y set (order-agnostic)
-    private bool IsLayoutAppliedByXYOnly(List<(string Name, int X, int Y)> desired, int eps = 6)
-    {
-        // Display names are ignored and only positions are compared. Each current position can
-        // satisfy one desired entry only. For example, two desired entries at (0,0) need two
-        // screens at (0,0). Fewer active displays than desired entries returns false.
-        var topo = DisplayConfigInterop.GetActiveTopology(false);
-        if (topo == null || topo.Count < desired.Count) return false;
-
-        // Work on a mutable copy of current (X,Y) positions
-        var remaining = topo.Select(m => (X: m.X, Y: m.Y)).ToList();
-
-        foreach (var (_, dx, dy) in desired)
-        {
-            // Find a current position with (nearly) same X/Y
-            bool IsXYMatch((int X, int Y) p) =>
-                NearlyEqual(p.X, dx, eps) && NearlyEqual(p.Y, dy, eps);
-
-            int idx = remaining.FindIndex(IsXYMatch);
-            if (idx < 0)
-                return false; // no unmatched current position matches this desired XY
-
-            // Consume that current position so XY is unique (no duplicates)
-            remaining.RemoveAt(idx);
-        }
-
-        // All desired XY satisfied by some distinct current XY
-        return true;
-    }
-
 
     /// <summary>
     /// Returns false at the first display whose read or staging fails, without making the final
@@ -878,6 +871,26 @@ public partial class MainWindow : Window
     {
         var targets = new List<(string Name, int X, int Y)>();
         if (primary is null) return targets;
+
+        // Adds a display's target origin; a missing display adds nothing.
+        void PlaceLeftAligned(DispSnap? s, int x, int y)
+        {
+            if (s != null) targets.Add((s.DisplayName, x, y));
+        }
+
+        // The Y offset of a display of height targetH beside one of height refH under the chosen
+        // vertical alignment. Example: refH 1080 and targetH 1440 give Top 0, Center -180 and
+        // Bottom -360 (integer division truncates toward zero).
+        int TopAlign(int refH, int targetH)
+        {
+            var delta = refH - targetH;
+            return ls.VerticalAlign switch
+            {
+                VerticalAlignMode.Center => delta / 2,
+                VerticalAlignMode.Bottom => delta,
+                _ => 0
+            };
+        }
 
         // 🔹 Reverse planning when flag is set
         // When reverse is set, m1 and m2 swap their roles for placement.

@@ -15,14 +15,9 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Runtime.InteropServices;
 using System.IO.Compression;
-using DDCSharp;
-using DDCSharp.Backends;
-using DDCSharp.Core;
 using IniParser;
 using IniParser.Model;
 using Microsoft.Win32;
-using Standard.Licensing;
-using Standard.Licensing.Validation;
 using Serilog;
 using MivoTec.Helpers;
 
@@ -550,10 +545,10 @@ namespace MivoTec
 
                     var desired = ResolveBrightnessContrast(data, monitor, apply);
 
-                    int desiredB = desired.desiredB;
-                    int desiredC = desired.desiredC;
-                    string fromB = desired.fromB; // for logging
-                    string fromC = desired.fromC; // for logging
+                    int desiredB = desired.Brightness;
+                    int desiredC = desired.Contrast;
+                    string fromB = desired.BrightnessSource; // for logging
+                    string fromC = desired.ContrastSource; // for logging
 
                     _log.Information(
                         "Resolved desired values for monitor {Index}: B={B} (from [{FromB}]), C={C} (from [{FromC}])",
@@ -690,6 +685,28 @@ namespace MivoTec
 
 
         /// <summary>
+        /// A [ForceLeft] or [ForceRight] rule: serials and names (compared ignoring case) and the
+        /// Connection tokens, normalised like NormalizeConnToken and ranked 0, 1, 2 in the order
+        /// listed (lower ranks match more strongly).
+        /// </summary>
+        private sealed class ForceRule
+        {
+            public HashSet<string> Serials { get; } = new(StringComparer.OrdinalIgnoreCase);
+            public HashSet<string> Names { get; } = new(StringComparer.OrdinalIgnoreCase);
+            public Dictionary<string, int> ConnectionRank { get; } = new(StringComparer.OrdinalIgnoreCase);
+
+            public bool IsEmpty => Serials.Count == 0 && Names.Count == 0 && ConnectionRank.Count == 0;
+
+            /// <summary>A token listed again keeps its first rank.</summary>
+            public void AddConnection(string token)
+            {
+                var conn = NormalizeConnToken(token);
+                if (conn.Length > 0)
+                    ConnectionRank.TryAdd(conn, ConnectionRank.Count);
+            }
+        }
+
+        /// <summary>
         /// An empty or missing section gives an empty rule. Serials from SerialFile and Serial are
         /// added together.
         /// </summary>
@@ -806,7 +823,7 @@ namespace MivoTec
                     }
                 }
 
-                var info = ConnectionHelper.GetFor(gdiDisplayName, null);
+                var info = ConnectionHelper.GetFor(gdiDisplayName);
 
                 if (!string.IsNullOrWhiteSpace(info?.MonitorInput))
                 {

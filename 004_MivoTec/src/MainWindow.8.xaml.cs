@@ -15,10 +15,10 @@ using System.Windows.Threading;
 using IniParser;
 using IniParser.Model;
 using Microsoft.Win32;
-using MivoTec.Desktop;
 using MivoTec.Display;
 using Serilog;
 using WpfScreenHelper;
+using static MivoTec.Helpers.ConnectionHelper;
 
 namespace MivoTec
 {
@@ -172,6 +172,10 @@ namespace MivoTec
         private enum LayoutPreset { LMM, MLM, MML, FREE }
         private enum VerticalAlignMode { Top, Center, Bottom }
         /// <summary>
+        /// [Layout] Preset and VerticalAlign as read from the INI.
+        /// </summary>
+        private sealed record LayoutSettings(LayoutPreset Preset, VerticalAlignMode VerticalAlign);
+        /// <summary>
         /// Runs the whole startup sequence in a fixed order and returns an exit code. It returns 0
         /// on success, and also 0 when no external monitors are found even after the retry. It
         /// returns 2 when any step throws. The monitor mapper is disposed on every path, including
@@ -277,7 +281,7 @@ namespace MivoTec
                 // Primary is set last so earlier layout and position changes cannot override it. A
                 // true result means a change was made, so the map is refreshed after a wait before
                 // verification.
-                if (ApplyPrimaryFromIni(externalMonitorsRoot: null))
+                if (ApplyPrimaryFromIni(data: null))
                 {
                     await Task.Delay(2500).ConfigureAwait(true);
                     await RefreshMonitorsAsync().ConfigureAwait(true);

@@ -11,6 +11,7 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using IniParser;
 using IniParser.Model;
+using MivoTec.Core.Configuration;
 using Serilog;
 
 namespace MivoTec;
@@ -603,8 +604,8 @@ public partial class MainWindow : Window
             await _iniSemaphore.WaitAsync();
             try
             {
-                var iniDir = MivoTecPaths.iniPath;
-                var fwDir = MivoTecPaths.firmwarePath;
+                var iniDir = MivoTecPaths.IniFolder;
+                var fwDir = MivoTecPaths.FirmwareFolder;
 
                 // Ensure directories exist
                 if (!Directory.Exists(iniDir)) { Directory.CreateDirectory(iniDir); _log.Debug("Created ini directory {Dir}", iniDir); }
@@ -913,7 +914,7 @@ public partial class MainWindow : Window
             return false;
         }
 
-        var ok = MivoTec.Interop.DisplayConfigInterop.SetPrimaryMonitor(deviceName);
+        var ok = MivoTec.Core.Hardware.DisplayTopology.SetPrimary(deviceName) == MivoTec.Core.Hardware.ChangeResult.Applied;
         _log.Information("Set primary display to {Device} result: {Ok}", deviceName, ok);
         return ok;
     }

@@ -1,9 +1,6 @@
-using DDCSharp.Core;
-using DDCSharp.Core.Monitors;
-using Ini;
 using IniParser;
 using IniParser.Model;
-using MivoTec.Behaviors;
+using MivoTec.Core.Localization;
 using MivoTec.Helpers;
 using MivoTec.Services;
 using System;
@@ -23,7 +20,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Microsoft.Win32;
 using Serilog;
-using static MivoTec.TelemetryCrashReporter;
 using Cursors = System.Windows.Input.Cursors;
 using MessageBox = System.Windows.MessageBox;
 using RadioButton = System.Windows.Controls.RadioButton;
@@ -40,7 +36,6 @@ namespace MivoTec
 
         #region variables
         private readonly Language _lang = new Language();
-        private readonly FirmwareUpdateManager _fwUpdater = new FirmwareUpdateManager();
         /// <summary>
         /// One permit, so only one layout apply runs at a time.
         /// </summary>
@@ -57,9 +52,7 @@ namespace MivoTec
         /// MinValue means auto-apply isn't suppressed until a later time is set.
         /// </summary>
         private DateTime _suppressAutoApplyUntilUtc = DateTime.MinValue;
-        private bool isDragging = false;
         private bool isDraggingSlider = false;
-        private Point offset;
         private const int WM_DISPLAYCHANGE = 0x007E; // 126
         private bool _showSerial = true;
         private bool _showDS = true;
@@ -224,11 +217,11 @@ namespace MivoTec
         private void UpdateStatusKey(string key, params object[] args)
             => UpdateStatus(_lang.TF(key, args));
 
-        private sealed record DispSnap(string DisplayName, string DeviceName, int X, int Y, int Width, int Height, bool IsPrimary, bool Enabled);
+        private sealed record DispSnap(string DisplayName, string DeviceName, int X, int Y, int W, int H, bool IsPrimary, bool IsExternal);
 
         /// <summary>
         /// Returns the available displays sorted left to right, each flagged as external or
-        /// internal. The last DispSnap argument, Enabled, receives the external flag.
+        /// internal.
         /// </summary>
         private List<DispSnap> SnapshotDisplays()
         {
@@ -305,22 +298,6 @@ namespace MivoTec
         /// </summary>
         private static bool Almost(int a, int b, int tol = 4)
             => Math.Abs(a - b) <= tol;
-
-        private sealed class PendingUpdate
-        {
-            public double? Brightness;
-            public double? Contrast;
-            public bool BrightnessDirty;
-            public bool ContrastDirty;
-        }
-
-        private sealed class PendingMonitorUpdate
-        {
-            public double? Brightness;
-            public double? Contrast;
-            public bool BrightnessDirty;
-            public bool ContrastDirty;
-        }
 
         public sealed class PendingLayout
         {
@@ -502,7 +479,7 @@ namespace MivoTec
 
             // If the first extend isn't verified, it waits 800 ms and tries exactly once more. The
             // second result is what gets returned.
-            var ok = await WaitForExtendVerifiedAsync();
+            var ok = await TrySwitchToExtendAsync();
             if (ok)
             {
                 _log.Information("Switched to Extend and display config settled.");
@@ -512,7 +489,7 @@ namespace MivoTec
             _log.Warning("Extend request did not fully clear clone groups; retrying once.");
             await Task.Delay(800);
 
-            var ok2 = await WaitForExtendVerifiedAsync();
+            var ok2 = await TrySwitchToExtendAsync();
             _log.Information("Extend retry result: {Ok}", ok2);
             return ok2;
         }
@@ -530,7 +507,7 @@ namespace MivoTec
             if (!IsDuplicateMode())
                 return;
 
-            var ok = await WaitForExtendVerifiedHeadlessAsync().ConfigureAwait(false);
+            var ok = await TrySwitchToExtendEngineAsync().ConfigureAwait(false);
             if (ok)
             {
                 _log.Information("Engine mode: Extend applied (verified).");
@@ -622,7 +599,7 @@ namespace MivoTec
             // Initialize pending layout from INI
             var layout = ReadLayoutFromIni();
             // PendingLayout normalizes the preset text read from the INI.
-            _pendingLayout = new PendingLayout(layout.Preset.ToString(), layout.VerticalAlign);
+            _pendingLayout = new PendingLayout(layout.Preset.ToString(), (int)layout.VerticalAlign);
 
             // Wire radios (click-to-apply)
             WireLayoutPresetHandlers();

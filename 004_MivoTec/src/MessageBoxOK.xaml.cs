@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using IniParser;
+using MivoTec.Core.Configuration;
 
 namespace MivoTec
 {
@@ -11,7 +12,7 @@ namespace MivoTec
         /// <summary>
         /// Resolved once when the type is first used, and shared by all dialogs.
         /// </summary>
-        private static readonly string IniPath = MivoTecPaths.iniFilePath;
+        private static readonly string IniPath = MivoTecPaths.IniFile;
 
         public MessageBoxOK(string message)
         {

@@ -1,5 +1,5 @@
 using System.Windows;
-using MivoTec.Helpers;
+using MivoTec.Core.Localization;
 using MivoTec.Services;
 
 namespace MivoTec;

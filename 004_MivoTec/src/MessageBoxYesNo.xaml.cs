@@ -1,6 +1,7 @@
 using System.Windows;
 using IniParser;
 using IniParser.Model;
+using MivoTec.Core.Configuration;
 
 namespace MivoTec;
 
@@ -19,7 +20,7 @@ public partial class MessageBoxYesNo : Window
     {
         var parser = new FileIniDataParser();
         // The INI file is read again each time the dialog loads.
-        IniData iniData = parser.ReadFile(MivoTecPaths.iniFilePath);
+        IniData iniData = parser.ReadFile(MivoTecPaths.IniFile);
         //check language
         var language = iniData["Settings"].ContainsKey("Language") ? iniData["Settings"]["Language"].ToUpper() : "EN";
         switch (language)

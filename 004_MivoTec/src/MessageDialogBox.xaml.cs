@@ -1,12 +1,13 @@
 using System.IO;
 using System.Windows;
 using IniParser;
+using MivoTec.Core.Configuration;
 
 namespace MivoTec;
 
 public partial class MessageDialogBox : Window
 {
-    private static readonly string IniPath = MivoTecPaths.iniFilePath;
+    private static readonly string IniPath = MivoTecPaths.IniFile;
     /// <summary>
     /// Reported through a property rather than DialogResult, so it also works with Show; closing by
     /// any other path leaves it false.

@@ -149,7 +149,11 @@ namespace MivoTec
             }
         }
 
-        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
+        /// <summary>
+        /// The display DEVMODEW; EnumDisplaySettings is bound to its W entry point, so strings are
+        /// UTF-16 on every OS.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
         private struct DEVMODE
         {
             private const int CCHDEVICENAME = 32;
@@ -189,7 +193,7 @@ namespace MivoTec
             public int dmPanningHeight;
         }
 
-        [DllImport("user32.dll", CharSet = CharSet.Ansi)]
+        [DllImport("user32.dll", EntryPoint = "EnumDisplaySettingsW", CharSet = CharSet.Unicode, ExactSpelling = true)]
         private static extern bool EnumDisplaySettings(string? lpszDeviceName, int iModeNum, ref DEVMODE lpDevMode);
 
         private const int ENUM_CURRENT_SETTINGS = -1;

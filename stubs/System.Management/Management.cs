@@ -154,7 +154,7 @@ internal static class DisplaysFile
             throw new InvalidOperationException("MIVOTEC_DISPLAYS names no displays file.");
         var sections = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
         Dictionary<string, string>? current = null;
-        foreach (var raw in File.ReadAllLines(path))
+        foreach (var raw in ReadAllLines(path))
         {
             var line = raw.Trim();
             if (line.StartsWith('[') && line.EndsWith(']'))
@@ -163,5 +163,18 @@ internal static class DisplaysFile
                 current[line[..eq].Trim()] = line[(eq + 1)..].Trim();
         }
         return sections;
+    }
+
+    /// <summary>
+    /// .NET's read takes a non-blocking shared lock, which fails while the display stand-in holds
+    /// its exclusive lock for a write; those writes are short, so this retries.
+    /// </summary>
+    private static string[] ReadAllLines(string path)
+    {
+        for (int attempt = 0; ; attempt++)
+        {
+            try { return File.ReadAllLines(path); }
+            catch (IOException) when (attempt < 100) { Thread.Sleep(10); }
+        }
     }
 }

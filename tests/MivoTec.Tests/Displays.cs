@@ -71,13 +71,13 @@ internal static class Displays
     public static void Write(string text = Scenario)
     {
         Directory.CreateDirectory(Path.GetDirectoryName(DisplaysFile)!);
-        File.WriteAllText(DisplaysFile, text);
+        WhileLocked(() => File.WriteAllText(DisplaysFile, text));
     }
 
     public static string? Get(string section, string key)
     {
         string? current = null;
-        foreach (var line in File.ReadLines(DisplaysFile))
+        foreach (var line in WhileLocked(() => File.ReadAllLines(DisplaysFile)))
         {
             if (line.StartsWith('['))
                 current = line.Trim('[', ']');
@@ -86,4 +86,19 @@ internal static class Displays
         }
         return null;
     }
+
+    /// <summary>
+    /// .NET takes a non-blocking file lock, so it fails while the stand-in holds the file's lock
+    /// for a call; the stand-in's calls are short, so this retries.
+    /// </summary>
+    private static T WhileLocked<T>(Func<T> io)
+    {
+        for (int attempt = 0; ; attempt++)
+        {
+            try { return io(); }
+            catch (IOException) when (attempt < 100) { Thread.Sleep(10); }
+        }
+    }
+
+    private static void WhileLocked(Action io) => WhileLocked(() => { io(); return 0; });
 }

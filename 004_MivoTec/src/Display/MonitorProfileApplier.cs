@@ -19,7 +19,8 @@ public sealed class MonitorProfileApplier
 
     /// <summary>
     /// These are the same Win32 values as in MonitorChanger. The dmFields bits tell
-    /// ChangeDisplaySettingsEx which DEVMODE members to use.
+    /// ChangeDisplaySettingsEx which DEVMODE members to use. The calls below are bound to their W
+    /// entry points, so strings are UTF-16 on every OS.
     /// </summary>
     private const int  ENUM_CURRENT_SETTINGS  = -1;
     private const int  DISP_CHANGE_SUCCESSFUL = 0;
@@ -30,13 +31,13 @@ public sealed class MonitorProfileApplier
     private const int  DM_DISPLAYFREQUENCY    = 0x00400000;
     private const uint CDS_NORESET            = 0x10000000;
 
-    [DllImport("user32.dll", CharSet = CharSet.Ansi)]
+    [DllImport("user32.dll", EntryPoint = "EnumDisplaySettingsW", CharSet = CharSet.Unicode, ExactSpelling = true)]
     private static extern bool EnumDisplaySettings(
         string lpszDeviceName,
         int iModeNum,
         ref DEVMODE lpDevMode);
 
-    [DllImport("user32.dll", CharSet = CharSet.Ansi)]
+    [DllImport("user32.dll", EntryPoint = "ChangeDisplaySettingsExW", CharSet = CharSet.Unicode, ExactSpelling = true)]
     private static extern int ChangeDisplaySettingsEx(
         string? lpszDeviceName,
         ref DEVMODE lpDevMode,
@@ -48,7 +49,7 @@ public sealed class MonitorProfileApplier
     /// This IntPtr overload exists so a null mode can be passed, which applies changes queued with
     /// CDS_NORESET.
     /// </summary>
-    [DllImport("user32.dll", CharSet = CharSet.Ansi)]
+    [DllImport("user32.dll", EntryPoint = "ChangeDisplaySettingsExW", CharSet = CharSet.Unicode, ExactSpelling = true)]
     private static extern int ChangeDisplaySettingsEx(
         string? lpszDeviceName,
         IntPtr lpDevMode,
@@ -399,11 +400,11 @@ public sealed class MonitorProfileApplier
     }
 
     /// <summary>
-    /// Full ANSI DEVMODE layout through the panning fields. Callers set dmSize from Marshal.SizeOf
+    /// Full DEVMODEW layout through the panning fields. Callers set dmSize from Marshal.SizeOf
     /// so the API knows how much of the struct is present. The display union is flattened into
     /// dmPositionX and dmPositionY.
     /// </summary>
-    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
     private struct DEVMODE
     {
         private const int CCHDEVICENAME = 32;

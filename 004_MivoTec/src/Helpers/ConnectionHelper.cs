@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Linq;
 using System.Management;
 using Serilog;
-using DDCSharp.Core.Abstractions;
 
 namespace MivoTec.Helpers
 {
@@ -249,7 +248,7 @@ namespace MivoTec.Helpers
             public uint Denominator;
         }
 
-        enum DISPLAYCONFIG_ROTATION : int
+        internal enum DISPLAYCONFIG_ROTATION : int
         {
             IDENTITY = 1,
             ROTATE90 = 2,
@@ -257,7 +256,7 @@ namespace MivoTec.Helpers
             ROTATE270 = 4
         }
 
-        enum DISPLAYCONFIG_SCALING : int
+        internal enum DISPLAYCONFIG_SCALING : int
         {
             IDENTITY = 1,
             CENTERED = 2,
@@ -266,7 +265,7 @@ namespace MivoTec.Helpers
             CUSTOM = 5,
         }
 
-        enum DISPLAYCONFIG_SCANLINE_ORDERING : int
+        internal enum DISPLAYCONFIG_SCANLINE_ORDERING : int
         {
             UNSPECIFIED = 0,
             PROGRESSIVE = 1,
@@ -275,7 +274,7 @@ namespace MivoTec.Helpers
             INTERLACED_LOWERFIELDFIRST = 3,
         }
 
-        enum DISPLAYCONFIG_VIDEO_OUTPUT_TECHNOLOGY : int
+        internal enum DISPLAYCONFIG_VIDEO_OUTPUT_TECHNOLOGY : int
         {
             /// <summary>
             /// INTERNAL is 0x80000000, which as an int is int.MinValue. OTHER is -1.
@@ -315,7 +314,7 @@ namespace MivoTec.Helpers
         /// Returns false only for a null or blank name. Both lookups below swallow their own
         /// failures, so any other name yields true with OsConnector never null.
         /// </summary>
-        public static bool TryGetFor(string gdiDeviceName, IDisplay optionalDdc, out ConnectionInfo info)
+        public static bool TryGetFor(string gdiDeviceName, out ConnectionInfo info)
         {
             info = null;
             if (string.IsNullOrWhiteSpace(gdiDeviceName)) return false;
@@ -378,11 +377,11 @@ namespace MivoTec.Helpers
         /// <summary>
         /// Returns the connection info for a display; falls back to "Unknown" when detection fails.
         /// </summary>
-        public static ConnectionInfo GetFor(string gdiDeviceName, IDisplay optionalDdc = null)
+        public static ConnectionInfo GetFor(string gdiDeviceName)
         {
             // Reached only for a null or blank name. A null name becomes "Unknown", while a blank
             // one is kept as given.
-            if (!TryGetFor(gdiDeviceName, optionalDdc, out var info))
+            if (!TryGetFor(gdiDeviceName, out var info))
             {
                 info = new ConnectionInfo
                 {
