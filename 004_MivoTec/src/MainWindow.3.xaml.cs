@@ -617,6 +617,12 @@ public partial class MainWindow : Window
 
     private async Task<bool> ApplyLayoutFromIniAsync(Action<string>? onProgress = null)
     {
+        // One-shot reverse intent captured here and cleared before anything else, so the call it
+        // was set for uses it up even when that call is skipped below, and a pass that throws
+        // still does not repeat the reverse wait.
+        bool reverseOneShot = _reverseOneShotRequested;
+        _reverseOneShotRequested = false;
+
         // Read layout settings from INI (single source of truth)
         // 1) Check if INI allows deduplication at all
         var parserCheck = new IniParser.FileIniDataParser();
@@ -644,13 +650,6 @@ public partial class MainWindow : Window
         try
         {
             UpdateStatusKey("Status.CheckingCurrentLayout");
-
-            // One-shot reverse intent captured here and cleared,
-            // so downstream logic doesn't "act" on a stale flag.
-            bool reverseOneShot = _reverseOneShotRequested;
-            // Reading and clearing the flag before the work means a pass that throws still does
-            // not repeat the reverse wait.
-            _reverseOneShotRequested = false;
 
             // On a snapshot of the screens (CPU + waiting, desktop unfrozen)
             var (noDisplays, layout, current, laptop, m1, m2, primarySnap, desired) =
@@ -724,6 +723,7 @@ public partial class MainWindow : Window
             if (noDisplays)
             {
                 _isApplyingLayout = false;
+                UpdateStatusKey("Status.LayoutApplyFailed");
                 return false; // Explicitly tell caller "no change / no apply"
             }
 
@@ -811,8 +811,7 @@ public partial class MainWindow : Window
                     _log.Information("[LAYOUT] Force-correct pass scheduled now (post-check after new state).");
                     // This pass runs only after _isApplyingLayout has been cleared in the finally
                     // block. Otherwise the guard would make it return false at once. The 2 s
-                    // suppression set above would stop it too and leave the reverse request to
-                    // the next unrelated apply, so it is lifted for this pass.
+                    // suppression set above would skip it too, so it is lifted for this pass.
                     _suppressAutoApplyUntilUtc = DateTime.MinValue;
                     await ApplyLayoutFromIniAsync(); // same idempotent path; now with _reverseOneShotRequested = true
                     _log.Information("[LAYOUT] Force-correct pass triggered (one-shot reverse requested).");

@@ -257,8 +257,11 @@ namespace MivoTec
                 // the new choice from the INI.
                 await SaveLayoutToIniAsync();
 
-                UpdateStatusKey("Status.ApplyingLayout");
-                await ApplyLayoutFromIniAsync(null);
+                // An apply that runs replaces this status at once with its own result (applied,
+                // already in place or failed); it stays when the apply is skipped (Deduplicate=No,
+                // another apply running). Only a changed layout goes on to the refresh below.
+                UpdateStatusKey("Status.LayoutApplyFailed");
+                if (!await ApplyLayoutFromIniAsync(null)) return;
 
                 // let window messages settle (proper wait style)
                 await Dispatcher.InvokeAsync(() => { }, DispatcherPriority.ApplicationIdle);
@@ -646,6 +649,19 @@ WindowsMode = Yes
 Mode = Bright
 LogDays = 14
 
+[Telemetry]
+Enabled = Yes
+Interval = 60
+
+[Schedule]
+Enabled = No
+NightBrightness = 40
+TransitionStep = 2
+TransitionInterval = 5
+Timezone = Auto
+PauseAfterManualMinutes = 120
+Deadband = 5
+
 [Show]
 DisplaySettings = Yes
 Reset = Yes
@@ -681,7 +697,11 @@ Connection =
 
 [Layout]
 Preset = LMM
-VerticalAlign = Center";
+VerticalAlign = Center
+
+[Change]
+OnPower = Yes
+OnDisplay = No";
 
         private void EnsureIniFileExists()
         {
@@ -714,68 +734,7 @@ VerticalAlign = Center";
 
                     // Language is empty so that EnsureLanguageInIni fills it from the Windows UI
                     // culture. The key exists, so the repair below leaves it untouched.
-                    string partIni =
-@"[Settings]
-Language =
-WindowsMode = Yes
-Mode = Bright
-LogDays = 14
-
-[Telemetry]
-Enabled = Yes
-Interval = 60
-
-[Schedule]
-Enabled = No
-NightBrightness = 40
-TransitionStep = 2
-TransitionInterval = 5
-Timezone = Auto
-PauseAfterManualMinutes = 120
-Deadband = 5
-
-[Show]
-DisplaySettings = Yes
-Reset = Yes
-
-[Agent]
-Delay = 10
-
-[Synchronization]
-Monitors = Yes
-BrightnessContrast = No
-
-[Monitor 1]
-Brightness = 60
-Contrast = 75
-Primary=Yes
-
-[Monitor 2]
-Brightness = 60
-Contrast = 75
-Primary=No
-
-[ForceLeft]
-SerialFile = serials-left.txt
-Serial =
-Name =
-Connection =
-
-[ForceRight]
-SerialFile = serials-right.txt
-Serial =
-Name =
-Connection =
-
-[Layout]
-Preset = LMM
-VerticalAlign = Center
-
-[Change]
-OnPower = Yes
-OnDisplay = No";
-
-                    File.WriteAllText(iniPath, partIni);
+                    File.WriteAllText(iniPath, GetDefaultIniContent());
                     UpdateStatusKey("Status.NewIniCreatedConfigureCustomerId");
                     _log.Information("INI file created with defaults at {Path}", iniPath);
                 }

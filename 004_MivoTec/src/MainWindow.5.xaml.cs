@@ -507,8 +507,35 @@ namespace MivoTec
             }
         }
 
+        /// <summary>
+        /// Re-reads the displays and re-applies the INI after a power or display change, in the
+        /// order of the startup sequence (MainWindow_Loaded): extend, monitors, profiles, layout,
+        /// then primary, UI and brightness/contrast. Like startup it runs as initialization, so
+        /// the display changes it makes itself start no second run.
+        /// </summary>
         private async Task ReinitializeDisplaysAsync()
         {
+            _isInitializing = true;
+            try
+            {
+                await using var busy = EnterBusy();
+                await EnsureExtendedDesktopAsync().ConfigureAwait(true);
+                await RefreshMonitorsAsync().ConfigureAwait(true);
+                bool needsReconfiguration = new Display.MonitorProfileApplier(IniFile).ApplyProfiles(externalMonitors);
+                await Task.Delay(needsReconfiguration ? 2000 : 500).ConfigureAwait(true);
+                await RefreshMonitorsAsync().ConfigureAwait(true);
+                bool layoutChanged = await ApplyLayoutFromIniAsync().ConfigureAwait(true);
+                await PostApplyUiRefreshAsync(layoutChanged: layoutChanged).ConfigureAwait(true);
+            }
+            catch (Exception ex)
+            {
+                _log.Error(ex, "ReinitializeDisplaysAsync failed");
+            }
+            finally
+            {
+                _isInitializing = false;
+                UpdateSyncMonitorsUiState();
+            }
         }
 
         private async Task ApplyAndSaveSettingsAsync()

@@ -113,7 +113,7 @@ namespace MivoTec
                 _ => LayoutPreset.LMM,
             };
 
-            string? valignStr = data["Layout"]?["VerticalAlignment"];
+            string? valignStr = data["Layout"]?["VerticalAlign"];
             VerticalAlignMode verticalAlignment = (valignStr ?? "").Trim().ToUpperInvariant() switch
             {
                 "BOTTOM" => VerticalAlignMode.Bottom,

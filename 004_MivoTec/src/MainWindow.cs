@@ -587,7 +587,10 @@ public partial class MainWindow : Window
         var message = _lang.T("UI.FactoryReset.Title");
         var text = _lang.T("UI.FactoryReset.Message");
 
-        var dialog = new MessageBoxYesNo { Title = message };
+        var dialog = new MessageBoxYesNo();
+        // The dialog's heading is txtb_confirm. Its own Loaded handler, added first and so run
+        // first, puts a generic text there; this one then puts the reset title over it.
+        dialog.Loaded += (_, _) => dialog.txtb_confirm.Text = message;
         dialog.SetMessage(text);
 
         var confirm = dialog.ShowDialog();
@@ -710,17 +713,19 @@ public partial class MainWindow : Window
 
         try
         {
-            // Set before entering the busy scope, so it is set even if the commit fails.
-            _reverseOneShotRequested = true;
-
             // The busy scope is disposed when the method exits, including after an exception.
             await using var _busy = EnterBusy();
 
             UpdateStatusKey("Status.SavingLayout");
             await SaveLayoutToIniAsync();
 
-            UpdateStatusKey("Status.ApplyingLayout");
-            await ApplyLayoutFromIniAsync(null);
+            // An apply that runs replaces this status at once with its own result; it stays when
+            // the apply is skipped (Deduplicate=No, another apply running). Only a changed layout
+            // goes on to the refresh and the success status below.
+            UpdateStatusKey("Status.LayoutApplyFailed");
+            // Set right before the apply, which uses it up even when it is skipped.
+            _reverseOneShotRequested = true;
+            if (!await ApplyLayoutFromIniAsync(null)) return;
 
             // Flush WPF layout + queued UI work *now* so InfoOverlay anchors to post-commit positions
             await Dispatcher.InvokeAsync(() => { }, DispatcherPriority.ApplicationIdle);

@@ -652,6 +652,15 @@ namespace MivoTec
             Closing -= MainWindow_Closing;
             Closing += MainWindow_Closing;
             _restartTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(250) };
+            // One tick after the last display change: stop, then re-read and re-apply, unless
+            // startup or a re-read began meanwhile.
+            _restartTimer.Tick += async (_, _) =>
+            {
+                _restartTimer.Stop();
+                if (_isInitializing) return;
+                await ReinitializeDisplaysAsync();
+                UpdateStatusKey("Status.Ready");
+            };
 
             sw.Stop();
             _log.Information("Main application ctor: done in {ElapsedMs} ms", sw.ElapsedMilliseconds);

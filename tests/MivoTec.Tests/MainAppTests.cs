@@ -45,6 +45,19 @@ public sealed class MainAppTests : IDisposable
     }
 
     [Fact]
+    public void MonitorProfileApplier_leaves_the_control_a_profile_does_not_set()
+    {
+        // A contrast of 100/255 reads as 39 %, which written back would become 99/255.
+        Displays.Write(Displays.Scenario.Replace("Vcp12=60/80", "Vcp12=100/255"));
+        File.WriteAllText(MivoTecPaths.IniFile, "[DELL U2723QE]\nBrightness = 25\n");
+        using var mapper = new MonitorMapper();
+
+        new MonitorProfileApplier(MivoTecPaths.IniFile).ApplyProfiles(mapper.GetDdcCapableMonitors());
+
+        Assert.Equal(("20/80", "100/255"), (Displays.Get("Dell", "Vcp10"), Displays.Get("Dell", "Vcp12")));
+    }
+
+    [Fact]
     public async Task TelemetrySender_posts_one_body_per_monitor_with_a_serial()
     {
         // The LG reports no serial, so only the Dell is sent.

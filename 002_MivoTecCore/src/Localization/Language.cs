@@ -424,6 +424,7 @@ namespace MivoTec.Core.Localization
             // so each one can be read with T and passed on, for example into UI.StatusPrefix.
             _t["Status.Initializing"] = "Initializing...";
             _t["Status.CheckingProjectionMode"] = "Checking projection mode...";
+            _t["Status.SavingLayout"] = "Saving layout...";
             _t["Status.ApplyingLayout"] = "Applying layout...";
             _t["Status.Ready"] = "Ready.";
             _t["Status.RefreshingUi"] = "Refreshing UX/UI...";
@@ -431,9 +432,12 @@ namespace MivoTec.Core.Localization
             _t["Status.LayoutAppliedSuccessfully"] = "Layout applied successfully.";
             _t["Status.LayoutAppliedAndVerified"] = "Layout applied and verified.";
             _t["Status.LayoutVerificationFailed"] = "Layout verification failed.";
+            _t["Status.LayoutApplyFailed"] = "The layout could not be applied.";
             _t["Status.BusyInitializing"] = "Busy initializing.";
             // The message has no slot, so the missing path itself is never part of this text.
             _t["Status.IniPathNotSet"] = "INI path not set.";
+            _t["Status.NewIniCreatedConfigureCustomerId"] = "New INI file created with default settings. Please configure the customer ID.";
+            _t["Status.FailedToUpdateIniForSyncOptions"] = "The sync options could not be saved to the INI file.";
             _t["Status.RefreshingMonitorInfo"] = "Refreshing Monitor Info...";
             _t["Status.PowerModeChangedReinit"] = "Power mode changed. Reinitializing...";
 

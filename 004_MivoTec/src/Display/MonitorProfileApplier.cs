@@ -1,6 +1,7 @@
 using System.Runtime.InteropServices;
 using IniParser;
 using IniParser.Model;
+using MivoTec.Core.Hardware;
 using MivoTec.Display;
 using Serilog;
 
@@ -232,14 +233,11 @@ public sealed class MonitorProfileApplier
             var contrast   = ParseInt(profile, "Contrast");
             if (brightness is not null || contrast is not null)
             {
-                DdcByDisplay.TryReadBrightnessContrast(monitor.DisplayDeviceName, out int curB, out int curC);
-                // A missing key keeps the monitor's current value. For example, Brightness=70 with
-                // no Contrast and a current contrast of 50 sends 70/50.
-                int desiredB = brightness ?? curB;
-                int desiredC = contrast   ?? curC;
-                bool ok = DdcByDisplay.TrySetBrightnessContrast(monitor.DisplayDeviceName, desiredB, desiredC);
+                // A missing key is not written, so the monitor keeps its current value. For
+                // example, Brightness=70 with no Contrast writes only the brightness.
+                bool ok = DdcChannel.TrySetBrightnessContrast(monitor.DisplayDeviceName, brightness, contrast);
                 // The DDC result is only logged and does not affect the return value.
-                _log.Information("  Brightness={B} Contrast={C} -> {Result}", desiredB, desiredC, ok ? "OK" : "FAILED");
+                _log.Information("  Brightness={B} Contrast={C} -> {Result}", brightness, contrast, ok ? "OK" : "FAILED");
             }
         }
         else
