@@ -154,9 +154,7 @@ internal sealed class VcpCommandRunner
             if (mapper.TryReadVcp(monitor.PhysicalHandle, code, out uint current, out uint max))
             {
                 ok++;
-                // Only the low byte of each value is printed here, unlike the -display and -serial
-                // paths: 300/400 would show as 44/144.
-                Console.WriteLine($"{monitor.DisplayDeviceName} {monitor.Name} {monitor.SerialNumber ?? "-"} : {current & 0xFF}/{max & 0xFF}");
+                Console.WriteLine($"{monitor.DisplayDeviceName} {monitor.Name} {monitor.SerialNumber ?? "-"} : {current}/{max}");
             }
             else
             {

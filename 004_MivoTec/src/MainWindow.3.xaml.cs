@@ -490,6 +490,7 @@ public partial class MainWindow : Window
 
         // The defaults below are added only to this in-memory copy and are not written back.
         iniData = await IniStore.ReadAsync(IniFile).ConfigureAwait(false);
+        var vAlignRaw = (iniData["Layout"]?["VerticalAlign"] ?? "").Trim();
 
         // ensure defaults
         EnsureLayoutDefaults(iniData);
@@ -507,10 +508,8 @@ public partial class MainWindow : Window
 
         // read vertical align; keep backwards-compat with AlignBottom
         var vAlign = VerticalAlignMode.Top;
-        // EnsureLayoutDefaults has already added VerticalAlign="Top" when the key was missing. So
-        // the AlignBottom branch runs only when VerticalAlign exists but is blank. "MIDDLE" is
-        // accepted as an alias for Center.
-        var vAlignRaw = (iniData["Layout"]?["VerticalAlign"] ?? "").Trim();
+        // VerticalAlign is read before EnsureLayoutDefaults adds it, so AlignBottom applies when the
+        // key is missing or blank. "MIDDLE" is accepted as an alias for Center.
         if (!string.IsNullOrWhiteSpace(vAlignRaw))
         {
             vAlign = vAlignRaw.ToUpperInvariant() switch

@@ -647,9 +647,18 @@ public partial class MainWindow : Window
                 _iniSemaphore.Release();
             }
 
-            // 2) Apply everything from the new INI (theme/lang/layout/res/profiles/brightness etc.)
+            // 2) Apply the new INI as startup does: language filled in, theme, language, layout
+            // controls, then the displays (extend, profiles, layout, primary, brightness/contrast).
+            // Unsaved slider moves are dropped so the defaults reach the monitors.
             _log.Information("Factory reset completed; applying defaults from INI...");
-            await ApplyFromIniAllAsync();
+            EnsureLanguageInIni();
+            ApplyThemeFromEffectiveMode();
+            SetDarkModeUiStateByWindowsOverride();
+            await ApplyLanguageFromIniAsync();
+            ApplyLayoutPresetToUi(await ReadLayoutFromIniAsync());
+            _sliderDirty = false;
+            await ReinitializeDisplaysAsync();
+            UpdateStatusKey("Status.Ready");
 
         }
         catch (Exception ex)

@@ -238,12 +238,11 @@ namespace MivoTec
                 {
                     var connCode = ConnectionHelper.GetFor(d.DisplayName)?.OsConnectorCode;
 
-                    // With no connector code, the display is classified from its device name and
-                    // availability, and the result is logged as a warning.
+                    // With no connector code, the display is classified from its device name, and
+                    // the result is logged as a warning.
                     if (!connCode.HasValue)
                     {
-                        isInternal = d.DeviceName.Contains("DISPLAY1", StringComparison.OrdinalIgnoreCase)
-                                     && !d.IsAvailable;
+                        isInternal = d.DeviceName.Contains("DISPLAY1", StringComparison.OrdinalIgnoreCase);
 
                         _log.Warning(
                             "SnapshotDisplays: no connector code for {Display}. DeviceName={DeviceName}. Classified as {Type}.",

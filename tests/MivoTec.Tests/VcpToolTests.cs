@@ -32,7 +32,7 @@ public sealed class VcpToolTests
     [Fact]
     public void Get_reads_a_code_by_display_serial_or_all()
     {
-        Displays.Write();
+        Displays.Write(Displays.Scenario.Replace("Vcp10=102/255", "Vcp10=300/400"));
 
         var (exit, output, _) = Get("-display", "2", "-code", "0x10");
         Assert.Equal((0, "56/80"), (exit, output.Trim()));
@@ -40,7 +40,7 @@ public sealed class VcpToolTests
         (exit, output, _) = Get("-all", "-code", "0x10");
         Assert.Equal(0, exit);
         Assert.Contains(@"\\.\DISPLAY2 DELL U2723QE 7XK2QK3 : 56/80", output);
-        Assert.Contains(@"\\.\DISPLAY3 LG HDR 4K 208NTKF1A123 : 102/255", output);
+        Assert.Contains(@"\\.\DISPLAY3 LG HDR 4K 208NTKF1A123 : 300/400", output);
         Assert.Contains("Completed. Success=2, Failed=0", output);
     }
 
