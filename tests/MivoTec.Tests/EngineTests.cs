@@ -52,6 +52,21 @@ public sealed class EngineTests : IDisposable
     }
 
     [Fact]
+    public async Task Sync_keeps_the_local_ini_when_the_server_answers_with_an_html_page()
+    {
+        int port = FreePort();
+        string root = Directory.CreateTempSubdirectory().FullName;
+        Directory.CreateDirectory(Path.Combine(root, "lab"));
+        File.WriteAllText(Path.Combine(root, "lab", "mivotec.ini"), "<html><body><a href=\"/login\">Sign in</a></body></html>");
+        IniStore.WriteContent(MivoTecPaths.IniFile, "[Layout]\nPreset = MLM\n");
+        using var server = new StandInServer(port, root);
+        ManagementSync.Register($"http://127.0.0.1:{port}", "lab");
+
+        Assert.False(await ManagementSync.SyncAsync());
+        Assert.Equal("MLM", IniStore.Read(MivoTecPaths.IniFile)["Layout"]["Preset"]);
+    }
+
+    [Fact]
     public async Task Pipeline_extends_applies_profiles_places_sets_ddc_and_primary()
     {
         Displays.Write(Displays.Scenario.Replace("Position=4480,0", "CloneOf=Dell"));

@@ -40,7 +40,7 @@ public static class ManagementSync
     /// <c>/{Group}/mivotec.ini</c> and <c>/{Group}/license.ini</c> when a management.ini exists
     /// and ManualOverride is not set (spec.md §3.13.1). Every failure degrades silently to the
     /// local files — the server may be unavailable, or return 200 with an HTML body, which the
-    /// content checks reject.
+    /// content checks reject. A cancellation through <paramref name="cancellationToken"/> is rethrown.
     /// </summary>
     /// <returns><c>true</c> when <c>mivotec.ini</c> was updated.</returns>
     public static async Task<bool> SyncAsync(CancellationToken cancellationToken = default)
@@ -76,7 +76,7 @@ public static class ManagementSync
                 .ConfigureAwait(false);
             return iniUpdated;
         }
-        catch (Exception ex)
+        catch (Exception ex) when (ex is not OperationCanceledException || !cancellationToken.IsCancellationRequested)
         {
             _log.Warning(ex, "Management sync failed; local files unchanged.");
             return false;
@@ -99,10 +99,12 @@ public static class ManagementSync
             }
 
             var content = await response.Content.ReadAsStringAsync(ct).ConfigureAwait(false);
+            // Without a marker the content must at least not be markup (an HTML page answered with 200).
             if (requiredMarker is not null
-                && content.IndexOf(requiredMarker, StringComparison.OrdinalIgnoreCase) < 0)
+                    ? content.IndexOf(requiredMarker, StringComparison.OrdinalIgnoreCase) < 0
+                    : content.TrimStart().StartsWith('<'))
             {
-                _log.Warning("Management download {Url}: content lacks {Marker}; ignored.", url, requiredMarker);
+                _log.Warning("Management download {Url}: content lacks {Marker}; ignored.", url, requiredMarker ?? "INI text");
                 return false;
             }
 
