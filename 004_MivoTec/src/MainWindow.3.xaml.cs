@@ -567,7 +567,7 @@ public partial class MainWindow : Window
         var p = new IniParser.FileIniDataParser();
         var data = p.ReadFile(IniFile);
 
-        var wasAutoOnDisplay = string.Equals(data["Change"]["OnDisplay"], "Yes", StringComparison.OrdinalIgnoreCase);
+        var wasAutoOnDisplay = string.Equals(data["Change"]?["OnDisplay"], "Yes", StringComparison.OrdinalIgnoreCase);
 
         await IniStore.UpdateAsync(IniFile, d =>
         {
@@ -627,7 +627,7 @@ public partial class MainWindow : Window
         var parserCheck = new IniParser.FileIniDataParser();
         var dataCheck   = parserCheck.ReadFile(IniFile);
 
-        var dedupe = dataCheck["Settings"]["Deduplicate"];
+        var dedupe = dataCheck["Settings"]?["Deduplicate"];
         // Only "No" disables the method. A missing key lets the layout run.
         if (string.Equals(dedupe, "No", StringComparison.OrdinalIgnoreCase))
         {

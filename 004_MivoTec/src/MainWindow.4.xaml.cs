@@ -781,9 +781,16 @@ OnDisplay = No";
             }
         }
 
-        private void OnRefreshClick(object sender, RoutedEventArgs e)
+        private async void OnRefreshClick(object sender, RoutedEventArgs e)
         {
-            RefreshMonitorsAsync();
+            try
+            {
+                await RefreshMonitorsAsync();
+            }
+            catch (Exception ex)
+            {
+                _log.Error(ex, "Monitor refresh failed");
+            }
         }
 
         // ================= External Monitors Discovery =================

@@ -33,11 +33,17 @@ namespace MivoTec
         struct DISPLAYCONFIG_2DREGION { public uint cx, cy; }
 
         [StructLayout(LayoutKind.Sequential)]
+        struct POINTL { public int x, y; }
+
+        [StructLayout(LayoutKind.Sequential)]
+        struct RECTL { public int left, top, right, bottom; }
+
+        [StructLayout(LayoutKind.Sequential)]
         struct DISPLAYCONFIG_DESKTOP_IMAGE_INFO
         {
-            public LUID PathSourceSize;
-            public DISPLAYCONFIG_2DREGION DesktopImageRegion;
-            public DISPLAYCONFIG_2DREGION DesktopImageClip;
+            public POINTL PathSourceSize;
+            public RECTL DesktopImageRegion;
+            public RECTL DesktopImageClip;
         }
 
         [StructLayout(LayoutKind.Sequential)]
@@ -81,10 +87,11 @@ namespace MivoTec
         struct DISPLAYCONFIG_MODE_INFO_UNION
         {
             /// <summary>
-            /// The union is kept as a raw 64-byte block. Its contents must be read according to
-            /// infoType.
+            /// The union is kept as a raw 48-byte block, the size of its largest member (the target
+            /// mode), so each DISPLAYCONFIG_MODE_INFO is 64 bytes. Its contents must be read
+            /// according to infoType.
             /// </summary>
-            [FieldOffset(0)][MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
+            [FieldOffset(0)][MarshalAs(UnmanagedType.ByValArray, SizeConst = 48)]
             public byte[] data;
         }
 

@@ -330,15 +330,15 @@ public partial class MainWindow : Window
         }
 
         // Check if Syncronization checkboxes are checked or not
-        string syncMonitors = data["Synchronization"].ContainsKey("Monitors")
+        string syncMonitors = data.Sections.ContainsSection("Synchronization") && data["Synchronization"].ContainsKey("Monitors")
             ? data["Synchronization"]["Monitors"]
             : "No";
-        string syncBnC = data["Synchronization"].ContainsKey("BrightnessContrast")
+        string syncBnC = data.Sections.ContainsSection("Synchronization") && data["Synchronization"].ContainsKey("BrightnessContrast")
             ? data["Synchronization"]["BrightnessContrast"]
             : "No";
 
-        // Sync options turn on only for an explicit "Yes" (any case). A missing key or any other
-        // value leaves them unchecked.
+        // Sync options turn on only for an explicit "Yes" (any case). A missing section or key, or
+        // any other value, leaves them unchecked.
         chkSyncMonitors.IsChecked = string.Equals(syncMonitors, "Yes", StringComparison.OrdinalIgnoreCase);
         chkSyncBnC.IsChecked = string.Equals(syncBnC, "Yes", StringComparison.OrdinalIgnoreCase);
 
@@ -384,9 +384,9 @@ public partial class MainWindow : Window
       await Task.Delay(300);
       IniData data = parser.ReadFile(IniFile);
 
-        // A missing key or null value falls back to EN. The value is trimmed and upper-cased, so "
+        // A missing section, key or null value falls back to EN. The value is trimmed and upper-cased, so "
         // de" becomes "DE".
-        string lang = data["Settings"].ContainsKey("Language")
+        string lang = data.Sections.ContainsSection("Settings") && data["Settings"].ContainsKey("Language")
             ? (data["Settings"]["Language"] ?? "EN").Trim().ToUpperInvariant()
             : "EN";
 

@@ -206,6 +206,12 @@ namespace MivoTec
                 if (elapsed < minVisibleMs)
                     await Task.Delay(minVisibleMs - elapsed);
 
+                // A busy section that began during the wait keeps the overlay.
+                lock (_busyLock)
+                {
+                    if (_busyCount > 0) return;
+                }
+
                 HideLoading();
                 _overlayStopwatch.Reset();
             }
@@ -460,7 +466,7 @@ namespace MivoTec
             ini ??= new FileIniDataParser().ReadFile(IniFile);
 
             // Only "No", in any case, turns deduplication off. Any other value keeps it on.
-            if (string.Equals(ini["Settings"]["Deduplicate"], "No", StringComparison.OrdinalIgnoreCase))
+            if (string.Equals(ini["Settings"]?["Deduplicate"], "No", StringComparison.OrdinalIgnoreCase))
             {
                 _log.Information("Deduplicate=No -> skipping EnsureExtendedDesktopAsync.");
                 return false;
@@ -515,6 +521,9 @@ namespace MivoTec
 
             _log.Warning("Engine mode: Extend not verified; retrying once.");
             await Task.Delay(800).ConfigureAwait(false);
+
+            var ok2 = await TrySwitchToExtendEngineAsync().ConfigureAwait(false);
+            _log.Information("Engine mode: Extend retry result: {Ok}", ok2);
         }
 
         protected override void OnClosed(EventArgs e)

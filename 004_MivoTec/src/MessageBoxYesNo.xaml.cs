@@ -18,11 +18,11 @@ public partial class MessageBoxYesNo : Window
     /// </summary>
     private void Window_Loaded(object sender, RoutedEventArgs e)
     {
-        var parser = new FileIniDataParser();
-        // The INI file is read again each time the dialog loads.
-        IniData iniData = parser.ReadFile(MivoTecPaths.IniFile);
+        // The INI file is read again each time the dialog loads; a missing or unreadable file reads
+        // as empty, so the English texts stay.
+        IniData iniData = IniStore.Read(MivoTecPaths.IniFile);
         //check language
-        var language = iniData["Settings"].ContainsKey("Language") ? iniData["Settings"]["Language"].ToUpper() : "EN";
+        var language = iniData["Settings"]?.ContainsKey("Language") == true ? iniData["Settings"]["Language"].ToUpper() : "EN";
         switch (language)
         {
             case "DE":

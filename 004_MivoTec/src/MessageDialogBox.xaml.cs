@@ -24,12 +24,12 @@ public partial class MessageDialogBox : Window
 
     private void SetButtonLabelsFromLanguage()
     {
-        var parser = new FileIniDataParser();
         // Without the INI file the English defaults from the XAML stay in place.
         if (!File.Exists(IniPath)) return;
 
-        var iniData = parser.ReadFile(IniPath);
-        var language = iniData["Settings"]["Language"]?.ToUpper() ?? "EN";
+        // An unreadable file reads as empty and a missing section as no language: English.
+        var iniData = IniStore.Read(IniPath);
+        var language = iniData["Settings"]?["Language"]?.ToUpper() ?? "EN";
         // Codes are compared in upper case; any value not listed, including an absent one, uses
         // the English labels.
         switch (language)

@@ -122,11 +122,11 @@ namespace MivoTec
 
             if (!File.Exists(iniSplash)) return;
 
-            var parser = new IniParser.FileIniDataParser();
-            var data = parser.ReadFile(iniSplash);
+            // An unparsable file reads as empty.
+            var data = MivoTec.Core.Configuration.IniStore.Read(iniSplash);
 
             // expect: [Settings] ProgressTextColor = #RRGGBB or #AARRGGBB
-            var hex = data["Settings"]["ProgressTextColor"];
+            var hex = data["Settings"]?["ProgressTextColor"];
             if (string.IsNullOrWhiteSpace(hex)) return;
 
             if (TryParseHexColor(hex.Trim(), out var c))

@@ -102,7 +102,7 @@ public static class MonitorChanger
     public static void SetAsPrimaryMonitor(uint id)
     {
         var d = new DISPLAY_DEVICE();
-        DEVMODE dm = new DEVMODE();
+        DEVMODE dm = new DEVMODE {dmSize = (short)Marshal.SizeOf<DEVMODE>()};
         
         d.cb = Marshal.SizeOf(d);
         

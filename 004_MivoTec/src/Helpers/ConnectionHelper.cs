@@ -463,7 +463,10 @@ namespace MivoTec.Helpers
                         paths = new DISPLAYCONFIG_PATH_INFO[pathCount];
                         modes = new DISPLAYCONFIG_MODE_INFO[modeCount];
                         pc = pathCount; mc = modeCount;
-                        status = QueryDisplayConfig(altFlags, ref pc, paths, ref mc, modes, IntPtr.Zero);
+                        // With DATABASE_CURRENT the API writes the topology id and needs a buffer for it.
+                        var topologyId = Marshal.AllocHGlobal(sizeof(uint));
+                        try { status = QueryDisplayConfig(altFlags, ref pc, paths, ref mc, modes, topologyId); }
+                        finally { Marshal.FreeHGlobal(topologyId); }
                     }
 
                     if (status != ERROR_SUCCESS || pc == 0) return false;

@@ -36,10 +36,7 @@ public sealed class Language
         // Current stores the normalized code. SetLanguage("da-DK") leaves "DK" here, the same
         // value ApplyOverrides switches on.
         Current = Normalize(lang);
-        // Clearing is needed because some keys exist only in the translations, such as
-        // Status.SavingLayout, and Init_EN never writes them. Without it, switching from DE back
-        // to EN would keep the German "Layout wird gespeichert..." under that key, because nothing
-        // would overwrite it.
+        // Clearing rebuilds the table from scratch, so no text of the previous language is left.
         _t.Clear();
         // English has to be written before the overrides so the translated values replace it. In
         // the reverse order, the English text would overwrite every translated key.
@@ -265,6 +262,7 @@ public sealed class Language
 
         _t["Status.Initializing"] = "Initializing...";
         _t["Status.CheckingProjectionMode"] = "Checking projection mode...";
+        _t["Status.SavingLayout"] = "Saving layout...";
         _t["Status.ApplyingLayout"] = "Applying layout...";
         _t["Status.Ready"] = "Ready.";
         _t["Status.RefreshingUi"] = "Refreshing UX/UI...";
@@ -309,8 +307,7 @@ public sealed class Language
     {
         // There is no default branch, so "EN" matches no case and keeps the English table as
         // built. A case only writes keys. Keys it leaves out keep the English text already
-        // present. Keys it adds that English lacks, such as Status.SavingLayout, exist only while
-        // that language is active. Every translated template has to keep the English placeholder
+        // present. Every translated template has to keep the English placeholder
         // indices, because callers pass the same arguments whatever the language.
         switch (lang)
         {
@@ -430,8 +427,6 @@ public sealed class Language
                 _t["Status.Initializing"] = "Initialisierung...";
                 _t["Status.CheckingProjectionMode"] = "Projektionsmodus wird geprüft...";
                 _t["Status.CheckingCurrentLayout"] = "Aktuelles Layout wird geprüft...";
-                // Every language case sets Status.SavingLayout, but Init_EN does not. With EN
-                // selected, T therefore returns the key name "Status.SavingLayout".
                 _t["Status.SavingLayout"] = "Layout wird gespeichert...";
                 _t["Status.ApplyingLayout"] = "Layout wird angewendet...";
                 _t["Status.Ready"] = "Bereit.";
