@@ -5,7 +5,7 @@ using Serilog;
 namespace MivoTec.Core.Configuration;
 
 /// <summary>
-/// The one IO path for all <c>.ini</c> files (spec.md §1.2): every read and write goes through
+/// The one IO path for all <c>.ini</c> files: every read and write goes through
 /// here, so the write policy is identical everywhere — UTF-8 with BOM, atomic replace through a
 /// sibling <c>.tmp</c>, a cross-process lock, a last-known-good backup refreshed after each write,
 /// and parse-level corruption recovery that falls back to the backup and finally to empty defaults.
@@ -93,8 +93,8 @@ public static class IniStore
         => System.IO.Path.ChangeExtension(path, ".bak");
 
     /// <summary>
-    /// Reads the file under a cross-process lock and returns the parsed document (spec.md §1.2
-    /// IniStore 契約). If the lock cannot be taken in time the file is read without it.
+    /// Reads the file under a cross-process lock and returns the parsed document. If the lock
+    /// cannot be taken in time the file is read without it.
     /// A missing file yields empty data.
     /// </summary>
     /// <param name="path">Absolute path of the file.</param>
@@ -122,8 +122,7 @@ public static class IniStore
 
     /// <summary>
     /// Reads the file under a cross-process lock, applies the change to the freshly read data and
-    /// writes it back in the project-wide format: UTF-8 with BOM, atomic replace
-    /// (spec.md §1.2 IniStore 契約).
+    /// writes it back in the project-wide format: UTF-8 with BOM, atomic replace.
     /// </summary>
     /// <param name="path">Absolute path of the file.</param>
     /// <param name="mutate">Applied to the freshly read document; the result is written back.</param>
@@ -266,8 +265,8 @@ public static class IniStore
     }
 
     /// <summary>
-    /// Writes to a sibling <c>.tmp</c> then atomically replaces the target (spec.md §1.2 IniStore
-    /// 契約 — never a partial file). Falls back to copy+delete when replace is not possible, e.g.
+    /// Writes to a sibling <c>.tmp</c> then atomically replaces the target (never a partial
+    /// file). Falls back to copy+delete when replace is not possible, e.g.
     /// across volumes or on file systems without an atomic replace primitive. The target directory
     /// is created if missing.
     /// </summary>
@@ -317,7 +316,7 @@ public static class IniStore
 
     /// <summary>
     /// Derives a stable, session-local named mutex from the normalized full path, so the same file
-    /// maps to the same lock across processes while unrelated files never contend (spec.md §1.4).
+    /// maps to the same lock across processes while unrelated files never contend.
     /// </summary>
     private static Mutex CreateMutex(string path)
     {

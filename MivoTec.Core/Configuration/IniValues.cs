@@ -5,7 +5,7 @@ using Serilog;
 namespace MivoTec.Core.Configuration;
 
 /// <summary>
-/// Section-aware, tolerant readers over parsed <c>.ini</c> data (spec.md §1.1): section and key
+/// Section-aware, tolerant readers over parsed <c>.ini</c> data: section and key
 /// lookup, integer and boolean parsing, list splitting and resolution parsing.
 /// </summary>
 /// <remarks>

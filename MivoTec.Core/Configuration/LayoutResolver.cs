@@ -5,7 +5,7 @@ using Serilog;
 namespace MivoTec.Core.Configuration;
 
 /// <summary>
-/// Effective layout after precedence and per-monitor merge (spec.md §3.6.4), with the section
+/// Effective layout after precedence and per-monitor merge, with the section
 /// each value came from.
 /// </summary>
 public sealed record LayoutSettings(
@@ -22,7 +22,7 @@ public sealed record LayoutSettings(
 }
 
 /// <summary>
-/// Resolves <see cref="LayoutSettings"/> from merged INI data (spec.md §3.6.4–3.6.5):
+/// Resolves <see cref="LayoutSettings"/> from merged INI data:
 /// per-model sections override the <c>[Layout]</c> defaults.
 /// </summary>
 public static class LayoutResolver
@@ -31,8 +31,8 @@ public static class LayoutResolver
 
     /// <summary>
     /// Resolves the effective preset and vertical alignment for the given monitor set.
-    /// Per-model sections override defaults only when the key is present and valid (spec.md
-    /// §3.2.1 implication C); later monitors win over earlier ones. <c>FREE</c> is a valid preset
+    /// Per-model sections override defaults only when the key is present and valid; later
+    /// monitors win over earlier ones. <c>FREE</c> is a valid preset
     /// meaning no predefined preset boxes. Without <c>VerticalAlign</c> in <c>[Layout]</c>, the
     /// legacy <c>AlignBottom</c> flag picks bottom or top.
     /// </summary>
@@ -104,8 +104,8 @@ public static class LayoutResolver
     public static bool TryParsePreset(string? raw, out LayoutPreset preset)
     {
         preset = LayoutPreset.LMM;
-        // A numeric value is the retired Layout-1/2 enum (spec.md §3.2.1 — never migrate, never
-        // recalculate); `Enum.TryParse` would accept a bare "0"/"1", so reject digits first.
+        // A numeric value is the retired Layout-1/2 enum (never migrate, never recalculate);
+        // `Enum.TryParse` would accept a bare "0"/"1", so reject digits first.
         if (string.IsNullOrWhiteSpace(raw) || char.IsDigit(raw.Trim()[0]))
         {
             return false;
@@ -114,7 +114,7 @@ public static class LayoutResolver
         return Enum.TryParse(raw.Trim(), ignoreCase: true, out preset) && Enum.IsDefined(preset);
     }
 
-    /// <summary>Parses <c>VerticalAlign</c> (spec.md §3.6.4) with <c>MIDDLE</c> as an alias for <c>CENTER</c>.</summary>
+    /// <summary>Parses <c>VerticalAlign</c> with <c>MIDDLE</c> as an alias for <c>CENTER</c>.</summary>
     public static bool TryParseVerticalAlign(string? raw, out VerticalAlignMode align)
     {
         align = VerticalAlignMode.Top;

@@ -4,7 +4,7 @@ using Serilog;
 namespace MivoTec.Core.Configuration;
 
 /// <summary>
-/// Central management via <c>management.ini</c> (spec.md §2.7 / §3.13): <see cref="Register"/>
+/// Central management via <c>management.ini</c>: <see cref="Register"/>
 /// records the management server and computer group, and <see cref="SyncAsync"/> downloads the
 /// group's <c>mivotec.ini</c> and <c>license.ini</c> from that server.
 /// </summary>
@@ -15,8 +15,8 @@ public static class ManagementSync
     private static readonly HttpClient _http = new() { Timeout = TimeSpan.FromSeconds(15) };
 
     /// <summary>
-    /// Writes the management identity into <c>management.ini</c> (spec.md §3.13.1: Server = the
-    /// management server's base address, Group = the computer group, ManualOverride = No so later
+    /// Writes the management identity into <c>management.ini</c> (Server = the management
+    /// server's base address, Group = the computer group, ManualOverride = No so later
     /// syncs download the group's files).
     /// </summary>
     public static void Register(string server, string group)
@@ -38,7 +38,7 @@ public static class ManagementSync
     /// <summary>
     /// Replaces the local files with the management server's copies of
     /// <c>/{Group}/mivotec.ini</c> and <c>/{Group}/license.ini</c> when a management.ini exists
-    /// and ManualOverride is not set (spec.md §3.13.1). Every failure degrades silently to the
+    /// and ManualOverride is not set. Every failure degrades silently to the
     /// local files — the server may be unavailable, or return 200 with an HTML body, which the
     /// content checks reject. A cancellation through <paramref name="cancellationToken"/> is rethrown.
     /// </summary>

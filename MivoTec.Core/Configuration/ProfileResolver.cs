@@ -37,12 +37,12 @@ public static class ProfileResolver
 
         // The serial section goes last so it outranks the model section; a blank serial number
         // adds no section.
-        List<string> model = [modelSection];
+        List<string> modelAndSerial = [modelSection];
         if (serialSection != null)
-            model.Add(serialSection);
+            modelAndSerial.Add(serialSection);
 
         List<string> lowToHigh = [genericSection];
-        lowToHigh.AddRange(model);
+        lowToHigh.AddRange(modelAndSerial);
 
         // Brightness starts at 75 and is replaced by each section that sets it, in order. For
         // example, position section 40 then model section Auto gives null brightness, auto true
@@ -98,7 +98,7 @@ public static class ProfileResolver
         // Each key is taken on its own, so the serial section can override only the refresh rate
         // while the resolution still comes from the model section. displaySource ends as the last
         // section that supplied any display value.
-        foreach (string section in model)
+        foreach (string section in modelAndSerial)
         {
             if (!IniValues.HasSection(ini, section))
                 continue;

@@ -14,7 +14,7 @@ using Serilog;
 namespace MivoTec.Core.Engine;
 
 /// <summary>
-/// Applies the resolved per-monitor settings (design §11.1 steps 6-7): display
+/// Applies the resolved per-monitor settings: display
 /// mode/scaling through SetDisplayConfig, brightness/contrast through DDC/CI.
 /// </summary>
 public static class ProfileApplier
@@ -79,7 +79,7 @@ public static class ProfileApplier
 
     /// <summary>
     /// Writes brightness and contrast to each whitelisted monitor that has them,
-    /// returning per-monitor outcomes (design step 7 claims partial success counts
+    /// returning per-monitor outcomes (partial success counts
     /// as overall success, so callers decide how to treat <see cref="DdcApplyResult.Success"/>).
     /// </summary>
     public static IReadOnlyList<DdcApplyResult> ApplyBrightnessContrast(IniData ini, IReadOnlyList<MonitorInfo> monitors)
@@ -189,7 +189,7 @@ public static class ProfileApplier
     }
 }
 
-/// <summary>Per-monitor DDC brightness/contrast outcome (design §11.1 step 7 partial-success claim).</summary>
+/// <summary>Per-monitor DDC brightness/contrast outcome.</summary>
 public sealed record DdcApplyResult(MonitorInfo Monitor, MonitorProfile Profile, int? Brightness, int? Contrast, bool Success);
 
 /// <summary>A readback that does not match the resolved profile.</summary>

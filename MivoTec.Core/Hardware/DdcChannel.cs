@@ -129,7 +129,7 @@ public static class DdcChannel
             // MinCommandInterval after the brightness read finishes. The same out variable is
             // reused for both reads.
             int? brightness = ReadCore(handle, gate, 0x10, out var raw) ? raw.Percent : null;
-            int? contrast = ReadCore(handle, gate, 0x12, out raw) ? raw.Percent : null;
+            int? contrast = ReadCore(handle, gate, VcpCodes.Contrast, out raw) ? raw.Percent : null;
             result = new BrightnessContrast(brightness, contrast);
             return brightness is not null || contrast is not null;
         });
@@ -155,7 +155,7 @@ public static class DdcChannel
             if (brightnessPercent is int brightness)
                 ok &= WritePercentCore(handle, gate, 0x10, brightness);
             if (contrastPercent is int contrast)
-                ok &= WritePercentCore(handle, gate, 0x12, contrast);
+                ok &= WritePercentCore(handle, gate, VcpCodes.Contrast, contrast);
             return ok;
         });
     }

@@ -125,7 +125,7 @@ public sealed class MonitorDiscovery
             // on the same adapter cannot claim them.
             var remainingPaths = pathsOnAdapter is not null ? new List<DisplayTarget>(pathsOnAdapter) : new List<DisplayTarget>();
 
-            var DeviceMonitors = GetMonitorDisplayDevices(display.GdiDeviceName);
+            var adapterMonitorNames = GetMonitorDisplayDevices(display.GdiDeviceName);
 
             for (var physicalIndex = 0; physicalIndex < display.PhysicalDescriptions.Count; physicalIndex++)
             {
@@ -154,7 +154,7 @@ public sealed class MonitorDiscovery
                 }
 
                 // Only whether the read succeeded is kept; it becomes ContrastSupported.
-                var contrast = DdcChannel.TryRead(ddc, VcpCodes.Contrast, out _);
+                var contrastSupported = DdcChannel.TryRead(ddc, VcpCodes.Contrast, out _);
                 // Without a matched path the lookup uses an empty key. When nothing is found,
                 // identity keeps its default, so SerialNumber stays null and no WMI name is
                 // available to ResolveName.
@@ -162,7 +162,7 @@ public sealed class MonitorDiscovery
                 // Adapter names are taken by position. If the adapter lists fewer devices than
                 // there are physical monitors, the name is null and ResolveName moves on to the
                 // next source.
-                string? adapterName = physicalIndex < DeviceMonitors.Count ? DeviceMonitors[physicalIndex] : null;
+                string? adapterName = physicalIndex < adapterMonitorNames.Count ? adapterMonitorNames[physicalIndex] : null;
                 var name = ResolveName(target?.FriendlyName, adapterName, description, identity.FriendlyName);
 
                 // Empty device paths and keys are stored as null, so CacheKey falls back to the
@@ -178,7 +178,7 @@ public sealed class MonitorDiscovery
                     Bounds = display.Bounds,
                     IsPrimary = display.IsPrimary,
                     OutputConnection = target?.ConnectionName,
-                    ContrastSupported = contrast
+                    ContrastSupported = contrastSupported
                 };
 
                 if (target is null)

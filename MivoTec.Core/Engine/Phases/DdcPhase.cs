@@ -5,9 +5,9 @@
 namespace MivoTec.Core.Engine.Phases;
 
 /// <summary>
-/// Design §11.1 step 7 (ProgressKey Startup.Step7): DDC/CI brightness and
+/// Step 7 (ProgressKey Startup.Step7): DDC/CI brightness and
 /// contrast. Best-effort per monitor; counts as overall success when at least
-/// one monitor accepted the writes (§11.1 partial-success claim).
+/// one monitor accepted the writes.
 /// </summary>
 public sealed class DdcPhase : IEnginePhase
 {

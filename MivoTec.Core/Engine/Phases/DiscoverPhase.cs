@@ -7,7 +7,7 @@ using MivoTec.Core.Hardware;
 namespace MivoTec.Core.Engine.Phases;
 
 /// <summary>
-/// Design §3 and §11.1 step 2 (ProgressKey Startup.Step2): discover
+/// Step 2 (ProgressKey Startup.Step2): discover
 /// DDC-capable monitors, waiting up to three seconds for at least one.
 /// </summary>
 public sealed class DiscoverPhase : IEnginePhase
@@ -23,7 +23,7 @@ public sealed class DiscoverPhase : IEnginePhase
         context.Monitors = await context.Discovery.DiscoverAsync(
             expectedCount: 1,
             maxRetries: 2,
-            retryDelay: TimeSpan.FromSeconds(1.5),
+            retryDelay: MonitorDiscovery.DefaultRetryDelay,
             cancellationToken: context.CancellationToken)
             .ConfigureAwait(false);
 

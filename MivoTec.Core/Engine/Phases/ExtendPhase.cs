@@ -8,7 +8,7 @@ using MivoTec.Core.Hardware;
 namespace MivoTec.Core.Engine.Phases;
 
 /// <summary>
-/// Design §11.1 step 1 (ProgressKey Startup.Step1): break accidental Windows
+/// Step 1 (ProgressKey Startup.Step1): break accidental Windows
 /// cloning by extending the desktop when [Settings] Deduplicate is enabled
 /// (default Yes) and no fixed manual layout was requested.
 /// </summary>

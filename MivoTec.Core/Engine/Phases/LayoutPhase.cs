@@ -63,10 +63,10 @@ public sealed class LayoutPhase : IEnginePhase
         if (externals.Count > 2)
             _log.Warning("{Count} external displays; only the two leftmost are positioned.", externals.Count);
 
-        // Externals keep discovery order: the first becomes agressLeft and the second agressRight.
+        // Externals keep discovery order: the first becomes left and the second right.
         // A third or later display is never passed to the planner.
-        DisplaySource? agressLeft = externals.ElementAtOrDefault(0);
-        DisplaySource? agressRight = externals.ElementAtOrDefault(1);
+        DisplaySource? left = externals.ElementAtOrDefault(0);
+        DisplaySource? right = externals.ElementAtOrDefault(1);
 
         // ForceLeft / ForceRight can override the default placement so a chosen
         // monitor keeps a fixed side of the row regardless of discovery order. Each
@@ -75,47 +75,47 @@ public sealed class LayoutPhase : IEnginePhase
         context.ReportProgress(6, "Startup.Step4b");
         // The rules run only when both externals exist, because with one or none there is no pair
         // to order. Only BLeft changes anything here; ALeft and None both keep discovery order.
-        if (agressLeft is not null && agressRight is not null)
+        if (left is not null && right is not null)
         {
             ForceRules forceRules = ForceRules.Load(context.Ini);
             // Identity joins each surface to its discovered monitor, and a surface without one
             // scores NoMatch under every rule.
-            ForceDecision decision = forceRules.Decide(Identity(context, agressLeft), Identity(context, agressRight));
+            ForceDecision decision = forceRules.Decide(Identity(context, left), Identity(context, right));
             if (decision == ForceDecision.BLeft)
             {
-                _log.Information("ForceLeft/ForceRight: swapping {Left} and {Right}.", agressLeft.GdiDeviceName, agressRight.GdiDeviceName);
-                (agressLeft, agressRight) = (agressRight, agressLeft);
+                _log.Information("ForceLeft/ForceRight: swapping {Left} and {Right}.", left.GdiDeviceName, right.GdiDeviceName);
+                (left, right) = (right, left);
             }
         }
 
         // Prefer the OS primary (the one the user designated inside Windows). Fall back to
         // the laptop, then to whichever external survived discovery.
-        DisplaySource? masterEx = sources.FirstOrDefault(s => s.IsPrimary)
-                                  ?? laptop
-                                  ?? agressLeft
-                                  ?? agressRight;
-        // masterEx is null only when sources held no display at all, because any laptop or
+        DisplaySource? anchor = sources.FirstOrDefault(s => s.IsPrimary)
+                                ?? laptop
+                                ?? left
+                                ?? right;
+        // anchor is null only when sources held no display at all, because any laptop or
         // external would have been picked up by the chain above.
-        if (masterEx is null)
+        if (anchor is null)
             return PhaseOutcome.Skipped("No active displays.");
 
         context.ReportProgress(6, "Startup.Step4c");
         // The planner receives the externals after any swap, plus the chosen anchor. The same
         // anchor is the display that ApplyWithVerificationAsync leaves out of its one-at-a-time
         // writes.
-        IReadOnlyList<DisplayPosition> desired = LayoutPlanner.Plan(settings, laptop, agressLeft, agressRight, masterEx);
+        IReadOnlyList<DisplayPosition> desired = LayoutPlanner.Plan(settings, laptop, left, right, anchor);
         foreach (DisplayPosition position in desired)
             _log.Information("Layout target: {Display} -> ({X},{Y})", position.GdiDeviceName, position.X, position.Y);
 
         // This first check uses the tighter 4-pixel tolerance. If every target already matches,
         // nothing is written and the phase reports Unchanged, so a correct layout is left alone on
         // later startups.
-        if (IsApplied(desired, tolerance: 4))
+        if (IsApplied(desired, tolerance: AlignedTolerance))
             return PhaseOutcome.Unchanged();
 
         context.ReportProgress(5, "Startup.Step5");
         context.ReportProgress(6, "Startup.Step4d");
-        bool verified = await ApplyWithVerificationAsync(desired, masterEx, context.CancellationToken).ConfigureAwait(false);
+        bool verified = await ApplyWithVerificationAsync(desired, anchor, context.CancellationToken).ConfigureAwait(false);
         // The 4-second settle runs on both the verified and the failed path, before the outcome is
         // returned.
         await context.SettleAndRefreshAsync(TimeSpan.FromSeconds(4)).ConfigureAwait(false);
