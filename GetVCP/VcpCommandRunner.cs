@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using MivoTec.Core.Hardware;
 
 namespace MivoTec.GetVcpCli;
 
@@ -55,8 +56,8 @@ internal sealed class VcpCommandRunner
 
             string firmware = mapper.GetFirmware(monitor);
 
-            bool hasBrightness = mapper.TryReadVcp(monitor.PhysicalHandle, 0x10, out uint br, out uint brMax);
-            bool hasContrast = mapper.TryReadVcp(monitor.PhysicalHandle, 0x12, out uint ct, out uint ctMax);
+            bool hasBrightness = mapper.TryReadVcp(monitor.PhysicalHandle, 0x10, out uint brightness, out uint brightnessMax);
+            bool hasContrast = mapper.TryReadVcp(monitor.PhysicalHandle, VcpCodes.Contrast, out uint contrast, out uint contrastMax);
 
             Console.WriteLine($"Display     : {monitor.DisplayDeviceName}" + (display.HasValue ? $" (#{display.Value})" : ""));
             Console.WriteLine($"Name        : {monitor.Name}");
@@ -64,8 +65,8 @@ internal sealed class VcpCommandRunner
             Console.WriteLine($"Bounds      : X={monitor.Bounds.X}, Y={monitor.Bounds.Y}, W={monitor.Bounds.Width}, H={monitor.Bounds.Height}");
             Console.WriteLine($"Connection  : {connection}" + (raw.HasValue ? $" (0x{raw.Value:X2})" : ""));
             Console.WriteLine($"Firmware    : {firmware}");
-            Console.WriteLine($"Brightness  : {(hasBrightness ? $"{br}/{brMax}" : "n/a")}");
-            Console.WriteLine($"Contrast    : {(hasContrast ? $"{ct}/{ctMax}" : "n/a")}");
+            Console.WriteLine($"Brightness  : {(hasBrightness ? $"{brightness}/{brightnessMax}" : "n/a")}");
+            Console.WriteLine($"Contrast    : {(hasContrast ? $"{contrast}/{contrastMax}" : "n/a")}");
             Console.WriteLine();
         }
 
@@ -93,9 +94,7 @@ internal sealed class VcpCommandRunner
             return 3;
         }
 
-        bool ok = DdcByDisplay.TryReadVcp(displayName, code, out int current, out int max);
-
-        if (!ok)
+        if (!DdcByDisplay.TryReadVcp(displayName, code, out int current, out int max))
         {
             Console.Error.WriteLine($"Display {displayName} does not appear to support VCP code 0x{code:X2}.");
             Console.Error.WriteLine("If this is the internal laptop display, that is expected.");
