@@ -1,5 +1,5 @@
 /*
- * The main app's (004) jobs that need no window, on the display host stand-in: profiles from a
+ * The main app's (MivoTec) jobs that need no window, on the display host stand-in: profiles from a
  * model section, telemetry to the stand-in receiver, and firmware upgrades with the stand-in
  * updater (stubs/firmware/updater.py, copied into the firmware folder under the naming rule).
  * No WPF type is touched.

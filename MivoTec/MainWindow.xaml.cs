@@ -616,8 +616,8 @@ namespace MivoTec
 
             CreateDesign();
 
-            var ini = new FileIniDataParser();
-            var data = ini.ReadFile(IniFile);
+            var parser = new FileIniDataParser();
+            var data = parser.ReadFile(IniFile);
             // A missing [Change] section is written with OnPower=Yes and OnDisplay=No before the
             // flags are read, so both keys are always present below.
             if (!data.Sections.ContainsSection("Change"))
@@ -625,7 +625,7 @@ namespace MivoTec
                 data.Sections.AddSection("Change");
                 data["Change"]["OnPower"] = "Yes";
                 data["Change"]["OnDisplay"] = "No";
-                ini.WriteFile(IniFile, data);
+                parser.WriteFile(IniFile, data);
                 _log.Warning("[Change] section added with defaults");
             }
 

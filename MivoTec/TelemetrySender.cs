@@ -1,3 +1,4 @@
+using MivoTec.Core.Hardware;
 using Serilog;
 using System;
 using System.Collections.Generic;
@@ -79,7 +80,7 @@ namespace MivoTec
                         _log.Warning("TelemetrySender: brightness read failed for {Serial} ({Model})", monitor.SerialNumber, monitor.Name);
                     }
 
-                    if (DdcByDisplay.TryReadVcp(monitor.DisplayDeviceName, 0x12, out int cRaw, out _))
+                    if (DdcByDisplay.TryReadVcp(monitor.DisplayDeviceName, VcpCodes.Contrast, out int cRaw, out _))
                     {
                         int cVal = cRaw & 0xFF;
                         if (cVal > 0)

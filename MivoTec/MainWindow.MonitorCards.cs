@@ -20,6 +20,7 @@ using IniParser.Model;
 using Microsoft.Win32;
 using Serilog;
 using MivoTec.Helpers;
+using MivoTec.Core.Hardware;
 
 namespace MivoTec
 {
@@ -173,7 +174,7 @@ namespace MivoTec
             // -------------------------
             // CONTRAST
             // -------------------------
-            if (_monitorMapper.TrySetVcpPercent(mi.PhysicalHandle, 0x12, desiredC, out double appliedC))
+            if (_monitorMapper.TrySetVcpPercent(mi.PhysicalHandle, VcpCodes.Contrast, desiredC, out double appliedC))
             {
                 if (monitorIndex == 0) SetSliderSilently(ContrastSlider1, appliedC);
                 else SetSliderSilently(ContrastSlider2, appliedC);
@@ -255,7 +256,7 @@ namespace MivoTec
             }
 
             // Contrast
-            if (_monitorMapper.TryReadVcp(mi.PhysicalHandle, 0x12, out uint cC, out uint mC))
+            if (_monitorMapper.TryReadVcp(mi.PhysicalHandle, VcpCodes.Contrast, out uint cC, out uint mC))
             {
                 double pC = mC > 0 ? (cC * 100.0 / mC) : 0;
 
@@ -289,7 +290,7 @@ namespace MivoTec
             // 0x12).
             byte vcp = slider.Name.Contains("Brightness", StringComparison.OrdinalIgnoreCase)
                 ? (byte)0x10
-                : (byte)0x12;
+                : VcpCodes.Contrast;
 
             var upd = new PendingUpdate
             {
@@ -561,16 +562,16 @@ namespace MivoTec
                 var parser = new FileIniDataParser();
                 IniData data = parser.ReadFile(IniFile);
 
-                int apply = 0;
+                int monitorIndex = 0;
                 // At most two monitors are handled, matching the two UI rows.
-                while (apply < externalMonitors.Count && apply < 2)
+                while (monitorIndex < externalMonitors.Count && monitorIndex < 2)
                 {
-                    var monitor = externalMonitors[apply];
+                    var monitor = externalMonitors[monitorIndex];
 
                     // Metadata should ALWAYS exist once we've identified a physical monitor.
                     EnsureSerialMetadataSection(data, monitor);
 
-                    var desired = ResolveBrightnessContrast(data, monitor, apply);
+                    var desired = ResolveBrightnessContrast(data, monitor, monitorIndex);
 
                     int desiredB = desired.Brightness;
                     int desiredC = desired.Contrast;
@@ -579,17 +580,17 @@ namespace MivoTec
 
                     _log.Information(
                         "Resolved desired values for monitor {Index}: B={B} (from [{FromB}]), C={C} (from [{FromC}])",
-                        apply + 1, desiredB, fromB, desiredC, fromC);
+                        monitorIndex + 1, desiredB, fromB, desiredC, fromC);
 
                     bool okB = _monitorMapper.TrySetVcpPercent(monitor.PhysicalHandle, 0x10, desiredB, out double appliedB);
-                    bool okC = _monitorMapper.TrySetVcpPercent(monitor.PhysicalHandle, 0x12, desiredC, out double appliedC);
+                    bool okC = _monitorMapper.TrySetVcpPercent(monitor.PhysicalHandle, VcpCodes.Contrast, desiredC, out double appliedC);
 
-                    // Invoke is synchronous, so the closure still sees the current value of apply.
-                    // If this were made asynchronous, the loop's apply++ could run before the
+                    // Invoke is synchronous, so the closure still sees the current value of monitorIndex.
+                    // If this were made asynchronous, the loop's monitorIndex++ could run before the
                     // lambda and the wrong row would be updated.
                     Dispatcher.Invoke(() =>
                     {
-                        if (apply == 0)
+                        if (monitorIndex == 0)
                         {
                             if (okB) SetSliderSilently(BrightnessSlider1, appliedB);
                             if (okC) SetSliderSilently(ContrastSlider1, appliedC);
@@ -597,7 +598,7 @@ namespace MivoTec
                             if (okB) UpdateBrightnessDisplay(1, appliedB);
                             if (okC) UpdateContrastDisplay(1, appliedC);
                         }
-                        else if (apply == 1)
+                        else if (monitorIndex == 1)
                         {
                             if (okB) SetSliderSilently(BrightnessSlider2, appliedB);
                             if (okC) SetSliderSilently(ContrastSlider2, appliedC);
@@ -609,10 +610,10 @@ namespace MivoTec
 
                     _log.Information(
                         "Applied desired state to monitor {Index}: B={DesiredB} (applied {AppliedB}) from [{FromB}], C={DesiredC} (applied {AppliedC}) from [{FromC}]",
-                        apply + 1, desiredB, okB ? appliedB : double.NaN, fromB,
+                        monitorIndex + 1, desiredB, okB ? appliedB : double.NaN, fromB,
                         desiredC, okC ? appliedC : double.NaN, fromC);
 
-                    apply++;
+                    monitorIndex++;
                 }
 
                 // The file is written once, after all monitors, so a failure part way through

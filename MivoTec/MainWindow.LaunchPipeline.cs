@@ -171,7 +171,7 @@ namespace MivoTec
 
 
 
-        #region Startup Pipeline (rebuilt)
+        #region Startup Pipeline
 
         /// <summary>
         /// LayoutPreset and VerticalAlignMode are not referenced anywhere in this pipeline.

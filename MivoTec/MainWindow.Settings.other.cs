@@ -1,15 +1,14 @@
 /*
- * Kept out of the build (README): two blocks of MainWindow.4.xaml.cs from other versions of the
+ * Kept out of the build (README): two blocks of MainWindow.Settings.cs from other versions of the
  * window. Nothing calls the serial-keyed layout verification chain, and it needs ActualMonitor,
  * ExpectedLayout, SerialNumberHelper and DisplayConfigInterop, which no file holds. The close
  * handler belongs to a token-based shutdown design whose members no file holds either; the build
- * uses MainWindow.7's MainWindow_Closing.
+ * uses MainWindow.Closing.cs's MainWindow_Closing.
  */
 namespace MivoTec
 {
     public partial class MainWindow
     {
-        // MainWindow.4.xaml.cs:135-249
         private void LogInfo(string message) => _log.Information("[MivoTec] " + message);
 
         private IReadOnlyList<ActualMonitor> GetActualMonitorsFromOs()
@@ -126,7 +125,6 @@ namespace MivoTec
             return false;
         }
 
-        // MainWindow.4.xaml.cs:645-791
         // ================= Closing =================
         private async void MainWindow_Closing(object sender, CancelEventArgs e)
         {

@@ -728,9 +728,9 @@ public partial class MainWindow : Window
 
             // Q: already matching? (robust tolerance: ignores 1–2px jitter from DPI rounding)
             if (desired.All(d => current.Any(c =>
-                    string.Equals(c.DisplayName, d.Item1, StringComparison.OrdinalIgnoreCase)
-                        && NearlyEqual(c.X, d.Item2, eps: 6)
-                        && NearlyEqual(c.Y, d.Item3, eps: 6))))
+                    string.Equals(c.DisplayName, d.Name, StringComparison.OrdinalIgnoreCase)
+                        && NearlyEqual(c.X, d.X, eps: 6)
+                        && NearlyEqual(c.Y, d.Y, eps: 6))))
             {
                 _log.Information("Layout already matches desired state -> skipping alignment.");
                 UpdateStatusKey("Status.LayoutAppliedSuccessfully");
@@ -853,12 +853,12 @@ public partial class MainWindow : Window
 
             // stage the change with NORESET
             int r = ChangeDisplaySettingsEx(name, ref mode, IntPtr.Zero, CDS_NORESET | CDS_UPDATEREGISTRY, IntPtr.Zero);
-            if (r != 0 /* DISP_CHANGE_SUCCESSFUL */) return false;
+            if (r != DISP_CHANGE_SUCCESSFUL) return false;
         }
 
         // single commit
         int commit = ChangeDisplaySettingsEx(null, IntPtr.Zero, IntPtr.Zero, CDS_RESET, IntPtr.Zero);
-        return commit == 0;
+        return commit == DISP_CHANGE_SUCCESSFUL;
     }
 
     /// <summary>
@@ -871,7 +871,7 @@ public partial class MainWindow : Window
         if (primary is null) return targets;
 
         // Adds a display's target origin; a missing display adds nothing.
-        void PlaceLeftAligned(DispSnap? s, int x, int y)
+        void AddTarget(DispSnap? s, int x, int y)
         {
             if (s != null) targets.Add((s.DisplayName, x, y));
         }
@@ -879,7 +879,7 @@ public partial class MainWindow : Window
         // The Y offset of a display of height targetH beside one of height refH under the chosen
         // vertical alignment. Example: refH 1080 and targetH 1440 give Top 0, Center -180 and
         // Bottom -360 (integer division truncates toward zero).
-        int TopAlign(int refH, int targetH)
+        int AlignOffset(int refH, int targetH)
         {
             var delta = refH - targetH;
             return ls.VerticalAlign switch
@@ -909,7 +909,7 @@ public partial class MainWindow : Window
         bool primIsSideBySide2 = primary == sideBySideM2;
 
         // Put primary at (0,0)
-        PlaceLeftAligned(primary!, 0, 0);
+        AddTarget(primary!, 0, 0);
 
         switch (ls.Preset)
         {
@@ -918,27 +918,27 @@ public partial class MainWindow : Window
                 {
                     // LMM example with the laptop as primary: laptop 1920 wide and m1 2560 wide
                     // give m1 at X=1920 and m2 at X=4480.
-                    PlaceLeftAligned(sideBySideM1, wLaptop, TopAlign(hLaptop, hSideBySide1));
-                    PlaceLeftAligned(sideBySideM2, wLaptop + wSideBySide1, TopAlign(hLaptop, hSideBySide2));
+                    AddTarget(sideBySideM1, wLaptop, AlignOffset(hLaptop, hSideBySide1));
+                    AddTarget(sideBySideM2, wLaptop + wSideBySide1, AlignOffset(hLaptop, hSideBySide2));
                 }
                 else if (primIsSideBySide1)
                 {
                     // Laptop Left MINUS Laptop Width
-                    PlaceLeftAligned(laptop, -wLaptop, TopAlign(hSideBySide1, hLaptop));
+                    AddTarget(laptop, -wLaptop, AlignOffset(hSideBySide1, hLaptop));
 
                     // Here m1 is primary. The laptop gets a negative X left of m1, and m2 is
                     // placed right after m1.
-                    PlaceLeftAligned(sideBySideM2, wSideBySide1, TopAlign(hSideBySide1, hSideBySide2));
+                    AddTarget(sideBySideM2, wSideBySide1, AlignOffset(hSideBySide1, hSideBySide2));
                 }
                 else if (primIsSideBySide2)
                 {
                     // ⬅️ Linker positie, negatief ten opzichte van primary sideBySideM2
-                    PlaceLeftAligned(laptop,
+                    AddTarget(laptop,
                         -wSideBySide1 - wLaptop,
-                        TopAlign(hSideBySide2, hLaptop));
+                        AlignOffset(hSideBySide2, hLaptop));
 
                     // ⬅️ Direkt links van Primary (negatief)
-                    PlaceLeftAligned(sideBySideM1, -wSideBySide1, TopAlign(hSideBySide2, hSideBySide1));
+                    AddTarget(sideBySideM1, -wSideBySide1, AlignOffset(hSideBySide2, hSideBySide1));
                 }
                 break;
 
@@ -953,46 +953,46 @@ public partial class MainWindow : Window
 
                     DispSnap? externalL = sideBySideM1;
                     DispSnap? externalR = sideBySideM2;
-                    bool hasMonT = externalL is not null;
-                    bool hasMonB = externalR is not null;
+                    bool hasExternalL = externalL is not null;
+                    bool hasExternalR = externalR is not null;
 
                     // MLM builds the scene with the external row's top-left at (0,0) and then
                     // shifts it so the primary lands on the origin. When both externals are
                     // missing, or the laptop is missing, nothing beyond the primary is added.
-                    if (laptop is not null && (hasMonT || hasMonB))
+                    if (laptop is not null && (hasExternalL || hasExternalR))
                     {
                         var laptopOffset = 0;
-                        var monTWidth = hasMonT ? externalL!.W : 0;
+                        var externalLWidth = hasExternalL ? externalL!.W : 0;
 
                         // 1. Bepaal de maximale hoogte voor de rij van de externe monitoren
                         // Dit is de rij waar de MLM screens onderuit komen te vallen (externalL en externalR hier)
                         int maxExternalHeight = 0;
-                        if (hasMonT) maxExternalHeight = Math.Max(maxExternalHeight, externalL!.H);
-                        if (hasMonB) maxExternalHeight = Math.Max(maxExternalHeight, externalR!.H);
+                        if (hasExternalL) maxExternalHeight = Math.Max(maxExternalHeight, externalL!.H);
+                        if (hasExternalR) maxExternalHeight = Math.Max(maxExternalHeight, externalR!.H);
 
                         // 2. Plaats de linker externe monitor, bottom-aligned binnen de externe rij
-                        int monTY;
-                        if (hasMonT)
+                        int externalLY;
+                        if (hasExternalL)
                         {
                             // The externals are bottom-aligned within the row. Example: heights
                             // 1440 and 1080 put the left one at Y=0 and the right one at Y=360.
-                            monTY = maxExternalHeight - externalL!.H;
-                            Put(externalL, laptopOffset, monTY);
+                            externalLY = maxExternalHeight - externalL!.H;
+                            Put(externalL, laptopOffset, externalLY);
                         }
 
                         // 3. Plaats de rechter externe monitor, bottom-aligned binnen de externe rij
-                        if (hasMonB)
+                        if (hasExternalR)
                         {
-                            int monBY = maxExternalHeight - externalR!.H;
-                            Put(externalR, laptopOffset + monTWidth, monBY);
+                            int externalRY = maxExternalHeight - externalR!.H;
+                            Put(externalR, laptopOffset + externalLWidth, externalRY);
                         }
 
                         // 4. Laptop horizontaal gecentreerd onder de externe rij
-                        int centerX = (hasMonT ? externalL!.W : 0) + (hasMonB ? externalR!.W : 0);
+                        int externalRowWidth = (hasExternalL ? externalL!.W : 0) + (hasExternalR ? externalR!.W : 0);
                         // Integer division truncates toward zero. Example: externals
                         // 2560+1920=4480 wide and a 1920 laptop give X=(4480-1920)/2=1280 and
                         // Y=1440.
-                        int finalLaptopX = (laptopOffset + (centerX - laptop.W) / 2);
+                        int finalLaptopX = (laptopOffset + (externalRowWidth - laptop.W) / 2);
 
                         int finalLaptopY = maxExternalHeight;
 
@@ -1039,28 +1039,28 @@ public partial class MainWindow : Window
                 {
                     // Put side-by-side pair first (in their given order), then laptop at right
                     // 1. S1 (m1): Plaats S1 direct links van de linker monitor (negatief)
-                    PlaceLeftAligned(sideBySideM1, -wSideBySide1 - wSideBySide2, TopAlign(hLaptop, hSideBySide1));
+                    AddTarget(sideBySideM1, -wSideBySide1 - wSideBySide2, AlignOffset(hLaptop, hSideBySide1));
 
                     // 2. S2 (m2): Plaats S2 direct links van de rechter monitor (negatief)
-                    PlaceLeftAligned(sideBySideM2, -wSideBySide2, TopAlign(hLaptop, hSideBySide2));
+                    AddTarget(sideBySideM2, -wSideBySide2, AlignOffset(hLaptop, hSideBySide2));
                 }
                 else if (primIsSideBySide1 || primIsSideBySide2)
                 {
                     if (primIsSideBySide1)
                     {
                         // 1. S1 -> S2: Plaats S2 direct ná S1 (met top-align)
-                        PlaceLeftAligned(sideBySideM2, wSideBySide1, TopAlign(hSideBySide1, hSideBySide2));
+                        AddTarget(sideBySideM2, wSideBySide1, AlignOffset(hSideBySide1, hSideBySide2));
 
                         // 2. Laptop -> Rechts: Plaats laptop naast S2
-                        PlaceLeftAligned(laptop, wSideBySide1 + wSideBySide2, TopAlign(hSideBySide1, hLaptop));
+                        AddTarget(laptop, wSideBySide1 + wSideBySide2, AlignOffset(hSideBySide1, hLaptop));
                     }
                     else // primIsSideBySide2
                     {
                         // 1. S2 -> S1: Plaats S1 direct vóór S2 (met top-align, negatief ten opzichte van S2's X)
-                        PlaceLeftAligned(sideBySideM1, -wSideBySide1, TopAlign(hSideBySide2, hSideBySide1));
+                        AddTarget(sideBySideM1, -wSideBySide1, AlignOffset(hSideBySide2, hSideBySide1));
 
                         // 2. Laptop -> Rechts: Plaats laptop direct rechts van S2
-                        PlaceLeftAligned(laptop, wSideBySide2, TopAlign(hSideBySide2, hLaptop));
+                        AddTarget(laptop, wSideBySide2, AlignOffset(hSideBySide2, hLaptop));
                     }
                 }
                 break;

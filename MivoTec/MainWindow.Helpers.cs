@@ -198,7 +198,7 @@ namespace MivoTec
             dm.dmFields = DM_POSITION;
             dm.dmPositionX = x;
             dm.dmPositionY = y;
-            return ChangeDisplaySettingsEx(displayName, ref dm, IntPtr.Zero, 0x00000001, IntPtr.Zero)
+            return ChangeDisplaySettingsEx(displayName, ref dm, IntPtr.Zero, CDS_UPDATEREGISTRY, IntPtr.Zero)
                    == DISP_CHANGE_SUCCESSFUL;
         }
 

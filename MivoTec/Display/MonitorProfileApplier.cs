@@ -165,7 +165,7 @@ public sealed class MonitorProfileApplier
                 continue;
             }
 
-            if (desiredHz is not null && (int)current.dmDisplayFrequency != desiredHz.Value)
+            if (desiredHz is not null && current.dmDisplayFrequency != desiredHz.Value)
             {
                 _log.Information(
                     "VerifyProfiles: RefreshRate mismatch for {Name}: current={C}Hz, desired={D}Hz",
@@ -175,7 +175,7 @@ public sealed class MonitorProfileApplier
 
             if (desiredW is not null && desiredH is not null)
             {
-                if ((int)current.dmPelsWidth != desiredW.Value || (int)current.dmPelsHeight != desiredH.Value)
+                if (current.dmPelsWidth != desiredW.Value || current.dmPelsHeight != desiredH.Value)
                 {
                     _log.Information(
                         "VerifyProfiles: Resolution mismatch for {Name}: current={CW}x{CH}, desired={DW}x{DH}",

@@ -15,6 +15,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows;
 using MivoTec.Core.Configuration;
+using MivoTec.Core.Engine;
 using MivoTec.Core.Ipc;
 using MivoTec.Core.Logging;
 using Serilog;
@@ -141,7 +142,7 @@ public static class Program
         // unchanged, so 3 returns 3.
         proc.WaitForExit();
         // Exit code 10 is reported as success.
-        return proc.ExitCode == 10 ? 0 : proc.ExitCode;
+        return proc.ExitCode == (int)EngineExitCode.NoMonitors ? (int)EngineExitCode.Success : proc.ExitCode;
     }
 
     /// <summary>

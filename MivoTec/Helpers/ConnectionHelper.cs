@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using System.Linq;
 using System.Management;
 using Serilog;
+using MivoTec.Core.Hardware;
 
 namespace MivoTec.Helpers
 {
@@ -347,7 +348,7 @@ namespace MivoTec.Helpers
                     return (null, null);
 
                 // VCP 0x60 = Input Source
-                if (!DdcByDisplay.TryReadVcp(gdiDisplayName, 0x60, out var raw, out _))
+                if (!DdcByDisplay.TryReadVcp(gdiDisplayName, VcpCodes.InputSource, out var raw, out _))
                     return (null, null);
 
                 // Only the low byte of the VCP value is used. For example, raw 0x0111 gives 0x11,
@@ -498,8 +499,7 @@ namespace MivoTec.Helpers
 
                         // A nonzero result skips only this path. The name match that follows
                         // ignores case.
-                        int devRes = DisplayConfigGetDeviceInfo(ref req);
-                        if (devRes != 0) continue;
+                        if (DisplayConfigGetDeviceInfo(ref req) != ERROR_SUCCESS) continue;
 
                         // match CCD source → GDI display
                         if (!string.Equals(req.viewGdiDeviceName, gdiDisplayName, StringComparison.OrdinalIgnoreCase))
@@ -565,7 +565,7 @@ namespace MivoTec.Helpers
         private static string MapOutputTechToString(int code)
         {
             // WMI uses 0x80000000 Internal (C# can represent as int.MinValue)
-            if (code == unchecked((int)0x80000000)) return "Internal";
+            if (code == (int)DISPLAYCONFIG_VIDEO_OUTPUT_TECHNOLOGY.DISPLAYCONFIG_OUTPUT_TECHNOLOGY_INTERNAL) return "Internal";
 
             return code switch
             {

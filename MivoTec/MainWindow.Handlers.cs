@@ -81,8 +81,8 @@ public partial class MainWindow : Window
         int rightScoreB = GetMatchScore(fRight, serialB, nameB, connB);
 
         // Side info logging
-        var mI_A = FindMonitorInfoByDisplayName(extA.DisplayName); // via MonitorMapper
-        var mI_B = FindMonitorInfoByDisplayName(extB.DisplayName);
+        var infoA = FindMonitorInfoByDisplayName(extA.DisplayName); // via MonitorMapper
+        var infoB = FindMonitorInfoByDisplayName(extB.DisplayName);
 
         _log.Information("ForceRules Score | LEFT: A={AL} B={BL} | RIGHT: A={AR} B={BR} | A[Serial='{AS}', Name='{AN}', Conn='{AC}'] | B[Serial='{BS}', Name='{BN}', Conn='{BC}']",
             leftScoreA, leftScoreB, rightScoreA, rightScoreB,
@@ -90,7 +90,7 @@ public partial class MainWindow : Window
 
         // The mapper lookup only feeds this warning. The scores above are already computed from
         // the parsed display names.
-        if (mI_A == null || mI_B == null)
+        if (infoA == null || infoB == null)
         {
             _log.Warning(
                 "ForceRules: MonitorMapper mapping missing. externalMonitors.Count={Count}. Serial/Name matching may be limited for this run.",
@@ -185,7 +185,7 @@ public partial class MainWindow : Window
         // overlay is visible before this call returns.
         if (!Dispatcher.CheckAccess())
         {
-            Dispatcher.Invoke(new Action(() =>
+            Dispatcher.Invoke(() =>
             {
                 try
                 {
@@ -205,7 +205,7 @@ public partial class MainWindow : Window
                 {
                     _log.Error(ex, "ShowLoading (Invoke) failed.");
                 }
-            }), DispatcherPriority.Send);
+            }, DispatcherPriority.Send);
             // Return so the body below doesn't run a second time off-thread.
             return;
         }
@@ -231,7 +231,7 @@ public partial class MainWindow : Window
     {
         if (!Dispatcher.CheckAccess())
         {
-            Dispatcher.Invoke(new Action(() =>
+            Dispatcher.Invoke(() =>
             {
                 try
                 {
@@ -251,7 +251,7 @@ public partial class MainWindow : Window
                 {
                     _log.Error(ex, "HideLoading (Invoke) failed.");
                 }
-            }), DispatcherPriority.Send);
+            }, DispatcherPriority.Send);
             return;
         }
         try
@@ -329,7 +329,7 @@ public partial class MainWindow : Window
                 txtb_maintitle.Text = custom;
         }
 
-        // Check if Syncronization checkboxes are checked or not
+        // Check if Synchronization checkboxes are checked or not
         string syncMonitors = data.Sections.ContainsSection("Synchronization") && data["Synchronization"].ContainsKey("Monitors")
             ? data["Synchronization"]["Monitors"]
             : "No";
@@ -584,14 +584,14 @@ public partial class MainWindow : Window
         _log.Information("Factory reset button clicked");
         
 
-        var message = _lang.T("UI.FactoryReset.Title");
-        var text = _lang.T("UI.FactoryReset.Message");
+        var title = _lang.T("UI.FactoryReset.Title");
+        var message = _lang.T("UI.FactoryReset.Message");
 
         var dialog = new MessageBoxYesNo();
         // The dialog's heading is txtb_confirm. Its own Loaded handler, added first and so run
         // first, puts a generic text there; this one then puts the reset title over it.
-        dialog.Loaded += (_, _) => dialog.txtb_confirm.Text = message;
-        dialog.SetMessage(text);
+        dialog.Loaded += (_, _) => dialog.txtb_confirm.Text = title;
+        dialog.SetMessage(message);
 
         var confirm = dialog.ShowDialog();
         // A dialog closed without choosing (null) counts as a cancel.
@@ -617,8 +617,7 @@ public partial class MainWindow : Window
                 var iniFile = Path.Combine(iniDir, "mivotec.ini");
 
                 // overwrite file with defaults template
-                string defaults = GetDefaultIniContent();
-                File.WriteAllText(iniFile, defaults);
+                File.WriteAllText(iniFile, GetDefaultIniContent());
                 _log.Information("Factory reset: INI overwritten with defaults at {Path}", iniFile);
                 // Only existing serial files are emptied, and none are created. A failure here
                 // doesn't stop the reset.
@@ -902,15 +901,15 @@ public partial class MainWindow : Window
     /// </summary>
     private void MakeFirstExternalDisplayPrimary()
     {
-        var firstNonPrimary = SnapshotDisplays()
+        var firstExternal = SnapshotDisplays()
             .Where(s => s.IsExternal)
             .OrderBy(s => ExtractDisplayNumberSafe(s.DisplayName))
             .FirstOrDefault();
 
         // No externals means nothing changes.
-        if (firstNonPrimary == null) return;
+        if (firstExternal == null) return;
 
-        SetPrimaryAndNormalizeDesktop(firstNonPrimary.DisplayName);
+        SetPrimaryAndNormalizeDesktop(firstExternal.DisplayName);
     }
 
     /// <summary>

@@ -1,13 +1,12 @@
 /*
- * Kept out of the build (README): IsLayoutAppliedByXYOnly of MainWindow.3.xaml.cs. Its only
- * callers were the decompiled closures of MainWindow.7 (MainWindow.7.xaml.other.cs), and it reads
+ * Kept out of the build (README): IsLayoutAppliedByXYOnly of MainWindow.ThemeAndLayout.cs. Its only
+ * callers were the decompiled closures in MainWindow.Closing.other.cs, and it reads
  * the topology through DisplayConfigInterop.GetActiveTopology, which no file holds.
  */
 namespace MivoTec;
 
 public partial class MainWindow : Window
 {
-    // MainWindow.3.xaml.cs:807-835
     // Returns true if current topology already matches 'desired' by X/Y set (order-agnostic)
     private bool IsLayoutAppliedByXYOnly(List<(string Name, int X, int Y)> desired, int eps = 6)
     {

@@ -2,6 +2,7 @@ using IniParser;
 using IniParser.Model;
 using IniParser.Parser;
 using MivoTec.Core.Configuration;
+using MivoTec.Core.Hardware;
 using Serilog;
 using System;
 using System.Collections.Generic;
@@ -89,8 +90,7 @@ public partial class MainWindow : Window
 
             ReportStartup(3, _lang.T("Startup.Step3"));
             _log.Information("MonitorProfileApplier: starting, monitors={Count}", externalMonitors?.Count ?? -1);
-            var msaProfileApplier = new Display.MonitorProfileApplier(IniFile);
-            bool needsReconfiguration = msaProfileApplier.ApplyProfiles(externalMonitors);
+            bool needsReconfiguration = new Display.MonitorProfileApplier(IniFile).ApplyProfiles(externalMonitors);
             _log.Information("MonitorProfileApplier: done");
             await Task.Delay(needsReconfiguration ? 2000 : 500).ConfigureAwait(true);
             await RefreshMonitorsAsync().ConfigureAwait(true);
@@ -227,7 +227,7 @@ public partial class MainWindow : Window
 
     private async void btn_defaultm1_Click(object sender, RoutedEventArgs e)
     {
-        var friendly = GetMonitorFriendlyName(Monitor1Label as TextBlock, "Monitor 1");
+        var friendly = GetMonitorFriendlyName(Monitor1Label, "Monitor 1");
         await SaveDefaultSectionFromUiAsync(
             section: "Monitor 1",
             targetSide: "left",
@@ -240,7 +240,7 @@ public partial class MainWindow : Window
 
     private async void btn_defaultm2_Click(object sender, RoutedEventArgs e)
     {
-        var friendly = GetMonitorFriendlyName(Monitor2Label as TextBlock, "Monitor 2");
+        var friendly = GetMonitorFriendlyName(Monitor2Label, "Monitor 2");
         await SaveDefaultSectionFromUiAsync(
             section: "Monitor 2",
             targetSide: "right",
@@ -299,10 +299,10 @@ public partial class MainWindow : Window
             int brightness = Clamp0To100((int)Math.Round(brightSlider.Value));
             int contrast = Clamp0To100((int)Math.Round(contrastSlider.Value));
 
-            MessageBoxSaveScope _ch = new();
-            _ch.ApplyLanguage(_lang);
-            _ch.ShowDialog();
-            var scope = _ch.ChosenScope;
+            MessageBoxSaveScope dlg = new();
+            dlg.ApplyLanguage(_lang);
+            dlg.ShowDialog();
+            var scope = dlg.ChosenScope;
             if (scope == SaveScopeResult.Disregard)
             {
                 _log.Information("User chose Disregard in save-scope dialog for {Monitor}.", friendlyName);
@@ -311,7 +311,7 @@ public partial class MainWindow : Window
 
             var mon = (monitorIndex >= 0 && monitorIndex < externalMonitors.Count) ? externalMonitors[monitorIndex] : null;
 
-            string WriteSection = scope switch
+            string writeSection = scope switch
             {
                 SaveScopeResult.ThisMonitor =>
                     !string.IsNullOrWhiteSpace(mon?.SerialNumber?.Trim())
@@ -328,7 +328,7 @@ public partial class MainWindow : Window
             };
             _log.Information(
                 "Saving defaults (scope={Scope}) -> [{Section}] Brightness={B} Contrast={C} ({Ini})",
-                scope, WriteSection, brightness, contrast, IniFile);
+                scope, writeSection, brightness, contrast, IniFile);
             if (scope == SaveScopeResult.AllMonitors)
             {
                 int b1slot, c1slot, b2slot, c2slot;
@@ -370,9 +370,9 @@ public partial class MainWindow : Window
                         EnsureSerialMetadataSection(data, mon);
                     }
 
-                    if (!data.Sections.ContainsSection(WriteSection)) data.Sections.AddSection(WriteSection);
-                    data[WriteSection]["Brightness"] = brightness.ToString(System.Globalization.CultureInfo.InvariantCulture);
-                    data[WriteSection]["Contrast"] = contrast.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                    if (!data.Sections.ContainsSection(writeSection)) data.Sections.AddSection(writeSection);
+                    data[writeSection]["Brightness"] = brightness.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                    data[writeSection]["Contrast"] = contrast.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 }).ConfigureAwait(true);
 
                 bool syncChecked = chkSyncMonitors.IsChecked == true;
@@ -482,7 +482,7 @@ public partial class MainWindow : Window
 
         if (brightness.HasValue && _monitorMapper.TrySetVcpPercent(mon.PhysicalHandle, 0x10, brightness.Value, out var bOut))
             bApplied = bOut;  // actual value from monitor
-        if (contrast.HasValue && _monitorMapper.TrySetVcpPercent(mon.PhysicalHandle, 0x12, contrast.Value, out var cOut))
+        if (contrast.HasValue && _monitorMapper.TrySetVcpPercent(mon.PhysicalHandle, VcpCodes.Contrast, contrast.Value, out var cOut))
             cApplied = cOut;
 
         // Sync: if enabled, mirror result to the other monitor
@@ -498,7 +498,7 @@ public partial class MainWindow : Window
                 primary.ContrastSupported &&
                 other.ContrastSupported)
             {
-                _monitorMapper.TrySetVcpPercent(other.PhysicalHandle, 0x12, contrast.Value, out _);
+                _monitorMapper.TrySetVcpPercent(other.PhysicalHandle, VcpCodes.Contrast, contrast.Value, out _);
             }
         }
 
@@ -527,12 +527,12 @@ public partial class MainWindow : Window
         if (TelemetryConfig.IsConfigured)
         {
             var url = TelemetryConfig.Url;
-            var cert = TelemetryConfig.AcceptAnyCertificate;
+            var acceptAnyCertificate = TelemetryConfig.AcceptAnyCertificate;
             var snap = externalMonitors.ToList();
             _ = Task.Run(async () =>
             {
                 await Task.Delay(2000);
-                await TelemetrySender.SendAsync(snap, _monitorMapper, url, cert);
+                await TelemetrySender.SendAsync(snap, _monitorMapper, url, acceptAnyCertificate);
             });
         }
     }

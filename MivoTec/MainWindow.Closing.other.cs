@@ -1,9 +1,9 @@
 /*
- * Kept out of the build (README): MainWindow.7.xaml.cs:17-167, closure classes of a compiled
+ * Kept out of the build (README): closure classes of a compiled
  * version of the window, decompiled (their fields nb, mz, onProgress, reverseOneShot, current,
  * desired and primarySnap are declared nowhere). Nothing calls them. Their logic now lives in the
- * members MainWindow.3 calls: GetScreensSnapshot, GetPrimarySnap and NoDisplaysToApply
- * (MainWindow.7.xaml.cs), the local functions PlaceLeftAligned and TopAlign of
+ * members the layout apply calls: GetScreensSnapshot, GetPrimarySnap and NoDisplaysToApply
+ * (MainWindow.Closing.cs), the local functions AddTarget and AlignOffset of
  * CalculateLayoutByFormula, and the ForceLeft/ForceRight reverse in ApplyLayoutFromIniAsync.
  */
 namespace MivoTec

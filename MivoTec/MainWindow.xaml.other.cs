@@ -6,15 +6,15 @@ namespace MivoTec
 {
     public partial class MainWindow
     {
-        // MainWindow.xaml.cs:43, the other form of _fwUpdater (MainWindow.cs keeps the FirmwareUpdater one).
+        // The other form of _fwUpdater (MainWindow.Handlers.cs keeps the FirmwareUpdater one).
         private readonly FirmwareUpdateManager _fwUpdater = new FirmwareUpdateManager();
 
-        // MainWindow.xaml.cs:60 and :62, repeated in MainWindow.cs (window drag state).
+        // Repeated in MainWindow.Handlers.cs (window drag state).
         private bool isDragging = false;
         private Point offset;
 
-        // MainWindow.xaml.cs:309-323: this form of PendingUpdate has no user (MainWindow.6 holds the
-        // one QueuePendingForSlider fills), and PendingMonitorUpdate is kept in MainWindow.6's int?
+        // This form of PendingUpdate has no user (MainWindow.Helpers.cs holds the
+        // one QueuePendingForSlider fills), and PendingMonitorUpdate is kept in MainWindow.Helpers.cs's int?
         // form, which the DDC writes take.
         private sealed class PendingUpdate
         {
