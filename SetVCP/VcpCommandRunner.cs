@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using MivoTec.Core.Hardware;
 
 namespace MivoTec.SetVcpCli;
 
@@ -55,11 +56,10 @@ internal sealed class VcpCommandRunner
         foreach (var m in monitors.OrderBy(m => ExtractDisplayNumber(m.DisplayDeviceName)))
         {
             var displayNo = ExtractDisplayNumber(m.DisplayDeviceName);
-            int? connType = null;
-            var connection = mapper.GetConnection(m, out connType);
+            var connection = mapper.GetConnection(m, out int? connType);
             var firmware = mapper.GetFirmware(m);
             var hasBrightness = mapper.TryReadVcp(m.PhysicalHandle, 0x10, out var brightCur, out var brightMax);
-            var hasContrast = mapper.TryReadVcp(m.PhysicalHandle, 0x12, out var contCur, out var contMax);
+            var hasContrast = mapper.TryReadVcp(m.PhysicalHandle, VcpCodes.Contrast, out var contCur, out var contMax);
 
             Console.WriteLine($"Display     : {m.DisplayDeviceName}{(displayNo.HasValue ? $" (#{displayNo.Value})" : "")}");
             Console.WriteLine($"Name        : {m.Name}");
@@ -98,8 +98,7 @@ internal sealed class VcpCommandRunner
             return 4;
         }
 
-        var ok = TrySetSingleVcpByDisplay(targetDisplayName, code, value);
-        if (!ok)
+        if (!TrySetSingleVcpByDisplay(targetDisplayName, code, value))
         {
             Console.Error.WriteLine($"Failed to set VCP 0x{code:X2}={value} on {targetDisplayName}.");
             return 5;
@@ -135,8 +134,7 @@ internal sealed class VcpCommandRunner
             return 7;
         }
 
-        var ok = TrySetSingleVcpByHandle(target.PhysicalHandle, code, value);
-        if (!ok)
+        if (!TrySetSingleVcpByHandle(target.PhysicalHandle, code, value))
         {
             Console.Error.WriteLine($"Failed to set VCP 0x{code:X2}={value} on serial '{serial}'.");
             return 8;
@@ -167,9 +165,7 @@ internal sealed class VcpCommandRunner
             // Unlike the single-target modes, an unreadable code does not prevent the write here;
             // the before value is then shown as "n/a".
             var readBefore = mapper.TryReadVcp(m.PhysicalHandle, code, out var before, out var max);
-            var ok = TrySetSingleVcpByHandle(m.PhysicalHandle, code, value);
-
-            if (ok)
+            if (TrySetSingleVcpByHandle(m.PhysicalHandle, code, value))
             {
                 okCount++;
                 var readAfter = mapper.TryReadVcp(m.PhysicalHandle, code, out var after, out var max2);

@@ -64,8 +64,7 @@ internal static class LowLevelVcpWriter
 
             // When one display name maps to several physical monitors, only index 0 receives the
             // value.
-            var ok = SetVCPFeature(mons[0].hPhysicalMonitor, code, value);
-            return ok;
+            return SetVCPFeature(mons[0].hPhysicalMonitor, code, value);
         }
         finally
         {
