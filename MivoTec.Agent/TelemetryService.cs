@@ -15,18 +15,18 @@ internal sealed class TelemetryService : IDisposable
 {
     private static readonly ILogger _log = Log.ForContext<TelemetryService>();
 
-    private readonly TelemetrySettings _telemetry;
+    private readonly TelemetrySettings _settings;
     private readonly TimeSpan _interval;
     private readonly HttpClient _http;
     private readonly SemaphoreSlim _sendGate = new(1, 1);
     private readonly CancellationTokenSource _cts = new();
 
-    public TelemetryService(TelemetrySettings telemetry, TimeSpan interval)
+    public TelemetryService(TelemetrySettings settings, TimeSpan interval)
     {
-        _telemetry = telemetry;
+        _settings = settings;
         _interval = interval;
         var handler = new HttpClientHandler();
-        if (telemetry.AcceptAnyCertificate)
+        if (settings.AcceptAnyCertificate)
             handler.ServerCertificateCustomValidationCallback = HttpClientHandler.DangerousAcceptAnyServerCertificateValidator;
         _http = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(10) };
     }
@@ -52,7 +52,7 @@ internal sealed class TelemetryService : IDisposable
     /// <param name="trigger">What caused this send — for the log line only.</param>
     public async Task SendAsync(string trigger, CancellationToken ct = default)
     {
-        if (!_telemetry.IsConfigured) return;
+        if (!_settings.IsConfigured) return;
 
         // Serialize sends: heartbeat, settings-change trigger and boot trigger can overlap, and the
         // enumeration is cheap enough that two at once only wastes DDC traffic on the bus.
@@ -71,7 +71,7 @@ internal sealed class TelemetryService : IDisposable
             bool engineEnabled = IniValues.GetBool(ini, "Settings", "Engine", true);
             var last = LastRunStore.Read();
 
-            var endpoint = _telemetry.Url.TrimEnd('/') + "/api/telemetry";
+            var endpoint = _settings.Url.TrimEnd('/') + "/api/telemetry";
             int sent = 0;
 
             foreach (var monitor in monitors)
@@ -88,7 +88,7 @@ internal sealed class TelemetryService : IDisposable
                     {
                         Content = JsonContent.Create(payload)
                     };
-                    if (_telemetry.ApiKey.Length > 0) request.Headers.Add("X-Api-Key", _telemetry.ApiKey);
+                    if (_settings.ApiKey.Length > 0) request.Headers.Add("X-Api-Key", _settings.ApiKey);
 
                     using var response = await _http.SendAsync(request, ct).ConfigureAwait(false);
                     if (response.IsSuccessStatusCode) sent++;
@@ -125,7 +125,7 @@ internal sealed class TelemetryService : IDisposable
 
         return new TelemetryPayload
         {
-            TenantId       = _telemetry.TenantId,
+            TenantId       = _settings.TenantId,
             SerialNumber   = monitor.SerialNumber,
             Hostname       = Environment.MachineName,
             Model          = monitor.Name,

@@ -18,7 +18,7 @@ using MivoTec.Core.Engine;
 using MivoTec.Core.Ipc;
 using MivoTec.Core.Logging;
 using MivoTec.Core.Vcp;
-using ILog = Serilog.ILogger;
+using ILogger = Serilog.ILogger;
 using Log = Serilog.Log;
 
 namespace MivoTec.Agent;
@@ -29,7 +29,7 @@ namespace MivoTec.Agent;
 /// </summary>
 internal sealed class AgentHost : ApplicationContext
 {
-    private static readonly ILog _log = Log.ForContext<AgentHost>();
+    private static readonly ILogger _log = Log.ForContext<AgentHost>();
     private const int HotkeyGui = 1;
     private const int HotkeyEngine = 2;
     /// <summary>
@@ -335,7 +335,7 @@ internal sealed class AgentHost : ApplicationContext
 /// <summary>Listens on the agent pipe for GUI commands (RunEngine / GetStatus).</summary>
 internal sealed class AgentPipeServer : IDisposable
 {
-    private static readonly ILog _log = Log.ForContext<AgentPipeServer>();
+    private static readonly ILogger _log = Log.ForContext<AgentPipeServer>();
     private readonly Func<AgentRequest, AgentResponse> _handler;
     private readonly CancellationTokenSource _cts = new();
 
