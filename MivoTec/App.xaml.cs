@@ -1,7 +1,7 @@
 /*
- * The WPF application that Program.Main runs. On startup it shows MivoTec.Wpf's splash, passes the licence
- * gate through Core's LicenseService, then shows the main window with its startup steps fed to the
- * splash, and closes the splash once the window reports UiReady. With ShutdownMode
+ * The WPF application that Program.Main runs. On startup it shows MivoTec.Wpf's splash, passes the
+ * licence gate through Core's LicenseService, then shows the main window with its startup steps fed
+ * to the splash, and closes the splash once the window reports UiReady. With ShutdownMode
  * OnMainWindowClose (App.xaml) closing the main window ends the app, and so do the window's own
  * Application.Current.Shutdown() calls.
  */
